@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Hider : MonoBehaviour 
+{
+	void Start() 
+    {
+        gameObject.SetActiveRecursively( false );
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class KillItselfOnStart : MonoBehaviour 
+{
+    private void Awake()
+    {
+        DestroyImmediate( gameObject );
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Starter : MonoBehaviour
+{
+	public GameManager.State startState = GameManager.State.DEFAULT;
+}

@@ -1,0 +1,4 @@
+public class DataMoney : DataItem
+{
+	public Money money;
+}

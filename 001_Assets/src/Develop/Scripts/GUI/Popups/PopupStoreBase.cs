@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class PopupStoreBase : WindowBackground
+{   
+    public PopupStoreBase()
+    {
+    }
+
+
+    protected void UpdateTapJoy()
+    {
+        
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PopupTimeRequestBlock : WindowModal
+{
+
+    public void Start()
+    {
+        CreatePrefab("LoadingIndicator", transform);
+    }
+}

@@ -1,0 +1,7 @@
+public class WindowBackground : WindowModal
+{
+    public override bool IsBackground()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Gangster3DGUI : MonoBehaviour
+{
+	public GangsterFlyoff flyoff;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PopupLogin2 : WindowBase
+{
+
+}
