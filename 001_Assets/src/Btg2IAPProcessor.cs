@@ -15,13 +15,13 @@ public class CurrencyShopItem : ShopConfigItem
 	[XmlAttributeAttribute("productId")]
 	public string productId;
 
-	[XmlAttributeAttribute("defaultPrice")]
+	[XmlElementAttribute("defaultPrice")]
 	public decimal? defaultPrice;
 
 	[XmlAttributeAttribute("defaultCurrencySymbol")]
 	public string defaultCurrencySymbol;
 
-	[XmlAttributeAttribute("defaultIsOnSale")]
+	[XmlElementAttribute("defaultIsOnSale")]
 	public bool? defaultIsOnSale;
 
 	[XmlAttributeAttribute("icon")]
@@ -623,11 +623,11 @@ public class Btg2IAPProcessor : MonoBehaviour
 		_transactionStarted = true;
         if (productId.IndexOf(".sub.") != -1)
 		{
-			Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.RequestPurchase(productId, Zenmetor.Plugins.AInAppPurchase.ItemType.Sub);
+			Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.RequestPurchase(productId, Zenmetor.Plugins.AInAppPurchase.ItemType.Subscription);
 		}
 		else
 		{
-            Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.RequestPurchase(productId, Zenmetor.Plugins.AInAppPurchase.ItemType.Product);
+            Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.RequestPurchase(productId, Zenmetor.Plugins.AInAppPurchase.ItemType.InAppPurchase);
 		}
 	
 		OnTransactionStarted(productId);
@@ -639,12 +639,12 @@ public class Btg2IAPProcessor : MonoBehaviour
 		
 		string sku = receipt.SKU;
 		Zenmetor.Plugins.AInAppPurchase.ItemType type = receipt.Type;
-		if ((type & Zenmetor.Plugins.AInAppPurchase.ItemType.Product) != 0)
+		if ((type & Zenmetor.Plugins.AInAppPurchase.ItemType.InAppPurchase) != 0)
         {
 			OnTransactionCompleted(sku, string.Empty, string.Empty);
 			receipt.Confirm();
 		}
-		else if (type == Zenmetor.Plugins.AInAppPurchase.ItemType.Sub)
+		else if (type == Zenmetor.Plugins.AInAppPurchase.ItemType.Subscription)
 		{
 			string jsonToString = string.Format("{{\"nonce\":{0}, \"orders\":[{1}]}}", "-100", receipt.Data);
 			GWallet.Subscribe(jsonToString, Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.UserID);
@@ -708,7 +708,7 @@ public class Btg2IAPProcessor : MonoBehaviour
 
     private void HandleStoreItemsReceived(object sender, Zenmetor.Plugins.AInAppPurchase.StoreItemsReceivedEventArgs e)
     {
-        if (e.Status == Zenmetor.Plugins.AInAppPurchase.ResponseStatus.Success)
+        if (e.Status == Zenmetor.Plugins.AInAppPurchase.ResponseStatus.Successful)
         {
             string currencyCode = string.Empty;
 			string country = string.Empty;
@@ -793,7 +793,7 @@ public class Btg2IAPProcessor : MonoBehaviour
 
         if (isValidating)
         {
-            OnProductValidated(e.Status == Zenmetor.Plugins.AInAppPurchase.ResponseStatus.Success);
+            OnProductValidated(e.Status == Zenmetor.Plugins.AInAppPurchase.ResponseStatus.Successful);
         }
     }	
 }

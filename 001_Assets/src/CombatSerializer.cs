@@ -265,7 +265,7 @@ public class CombatSerializer
                         }
                     }
                 }
-                enemyDeck.LoadForCombat(enemyDeckIds, enemyDeckLevels, 1);
+                enemyDeck.LoadForCombat(enemyDeckIds, enemyDeckLevels, 1, null);
 
                 _rules.combat.enemyDesc.deck = enemyDeck;
             }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.QualityAssurance;
 using Zenmetor.Localization;
 
 public static class GameSpyConsts

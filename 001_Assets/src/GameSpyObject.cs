@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Zenmetor.GameSpy;
-using Zenmetor.QualityAssurance;
 using Zenmetor.Localization;
-using ErrorCodes;
+using static ErrorCodes;
 
 public class GameSpyObject : MonoBehaviour
 {

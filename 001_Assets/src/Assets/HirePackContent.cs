@@ -29,7 +29,7 @@ public class HirePackContent : MonoHelper {
             int num = 12;
             for (int x = 0; x < num; x++) {
                 CardGangsterView cardView = CreatePrefab<CardGangsterView>("CardGangsterView", pvtCards.transform);
-                cardView.SetData(null);
+                cardView.SetData((CardGangster)null);
                 cardView.transform.Translate(offset, 0, 0);
                 offset += cardView.GetWidth();
                 _list.Add(cardView);            

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameSpy.CU;
-using GameSpy.HTTP;
 
 public class MenuButtonsController : MonoHelper {
 

@@ -77,7 +77,7 @@ public class BuildingHouse : Building
             string txt2 = Strings.GetString("IDS_TEXTS_NOT_ENOUGHT_ENERGY_MSG");
             string txt3 = Strings.GetString("IDS_TEXTS_BTN_OK");
             
-            WindowSimplePopup window = WindowManager.instance.ShowSimplePopup();
+            PopupSimple window = WindowManager.instance.ShowSimplePopup();
             window.Init(txt1, txt2, txt3, null);
         }
         else if (_card.GetRequiredEnergy() > profile.energy.value)

@@ -323,7 +323,7 @@ public class CombatPost : MonoBehaviour
 			MessageToChangeGangsterParams(paramName, ae);
 	}
 
-	public void ChangeGangsterParam(string paramName, FunctionAction p, int idx)
+	public void ChangeGangsterParam(string paramName, FunctionAction p, int idx = 0)
 	{
 		ChangeGangsterParam(paramName, p.target, p.messageParams.Set(p.values[idx]));
 	}
@@ -333,7 +333,7 @@ public class CombatPost : MonoBehaviour
 		ChangeGangsterParam(paramName, p.target, p.messageParams.Set(del));
 	}
 
-	public void ChangeGangsterParamFinish(string paramName, FunctionAction p, int idx)
+	public void ChangeGangsterParamFinish(string paramName, FunctionAction p, int idx = 0)
 	{
 		ChangeGangsterParam(paramName, p.target, p.messageParams.Set(-(p.values[idx] * 100f) / (100f + p.values[idx])));
 	}

@@ -44,7 +44,7 @@ namespace Zenmetor.GameSpy {
 					_records[_currentScoreToUpload] );
 				switch ( state ) {
 					case Gamespy.Common.RequestState.Complete:
-						if ( _dataTable.Result != Gamespy.CloudStorage.CloudStorageResult.Success ) {
+						if ( _dataTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError ) {
 							failureCode = _dataTable.Result.ToString();
 							failureDetails = _dataTable.ResultMessage;
 							return RequestStatus.Failure;
@@ -123,7 +123,7 @@ namespace Zenmetor.GameSpy {
 				Gamespy.Common.RequestState state = _dataTable.CreateRecord( _record );
 				switch ( state ) {
 					case Gamespy.Common.RequestState.Complete:
-						if ( _dataTable.Result != Gamespy.CloudStorage.CloudStorageResult.Success ) {
+						if ( _dataTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError ) {
 							failureCode = _dataTable.Result.ToString();
 							failureDetails = _dataTable.ResultMessage;
 							return RequestStatus.Failure;
@@ -134,7 +134,7 @@ namespace Zenmetor.GameSpy {
 				Gamespy.Common.RequestState state = _dataTable.UpdateRecord( _recordid, _record );
 				switch ( state ) {
 					case Gamespy.Common.RequestState.Complete:
-						if ( _dataTable.Result != Gamespy.CloudStorage.CloudStorageResult.Success ) {
+						if ( _dataTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError ) {
 							failureCode = _dataTable.Result.ToString();
 							failureDetails = _dataTable.ResultMessage;
 							return RequestStatus.Failure;

@@ -34,7 +34,7 @@ namespace Zenmetor.GameSpy {
             RequestState state = _dataTable.CreateRecord( _record );
             switch ( state ) {
                 case RequestState.Complete:
-                    if ( _dataTable.Result != CloudStorageResult.Success ) {
+                    if ( _dataTable.Result != SakeRequestResult.NoError ) {
                         failureCode = _dataTable.Result.ToString();
                         failureDetails = _dataTable.ResultMessage;
                         return RequestStatus.Failure;
@@ -104,7 +104,7 @@ namespace Zenmetor.GameSpy {
                     state = _friendshipDataTable.CreateRecord( _friendshipRecord );
                     switch ( state ) {
                         case RequestState.Complete:
-                            if ( _friendshipDataTable.Result != CloudStorageResult.Success ) {
+                            if ( _friendshipDataTable.Result != SakeRequestResult.NoError ) {
                                 failureCode = _friendshipDataTable.Result.ToString();
                                 failureDetails = _friendshipDataTable.ResultMessage;
                                 return RequestStatus.Failure;
@@ -124,7 +124,7 @@ namespace Zenmetor.GameSpy {
                     state = _messageDataTable.CreateRecord( _messageRecord );
                     switch ( state ) {
                         case RequestState.Complete:
-                            if ( _messageDataTable.Result != CloudStorageResult.Success ) {
+                            if ( _messageDataTable.Result != SakeRequestResult.NoError ) {
                                 failureCode = _messageDataTable.Result.ToString();
                                 failureDetails = _messageDataTable.ResultMessage;
                                 return RequestStatus.Failure;
@@ -153,7 +153,7 @@ namespace Zenmetor.GameSpy {
             RequestState state = _dataTable.GetCurrentTime();
             switch ( state ) {
                 case RequestState.Complete:
-                    if ( _dataTable.Result != CloudStorageResult.Success ) {
+                    if ( _dataTable.Result != SakeRequestResult.NoError ) {
                         failureCode = _dataTable.Result.ToString();
                         failureDetails = _dataTable.ResultMessage;
                         return RequestStatus.Failure;

@@ -69,7 +69,7 @@ namespace Zenmetor.GameSpy {
                 Gamespy.Common.RequestState state = _dataTable.CreateRecord( _record );
                 switch (state) {
                     case Gamespy.Common.RequestState.Complete:
-                        if(_dataTable.Result != Gamespy.CloudStorage.CloudStorageResult.Success) {
+                        if(_dataTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError) {
                             failureCode = _dataTable.Result.ToString();
                             failureDetails = _dataTable.ResultMessage;
                             if(failureCode == "RecordLimitReached") {
@@ -88,7 +88,7 @@ namespace Zenmetor.GameSpy {
                 Gamespy.Common.RequestState state = _dataTable.UpdateRecord(_recordid, _record);
                 switch (state) {
                     case Gamespy.Common.RequestState.Complete:
-                        if(_dataTable.Result != Gamespy.CloudStorage.CloudStorageResult.Success) {
+                        if(_dataTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError) {
                             failureCode = _dataTable.Result.ToString();
                             failureDetails = _dataTable.ResultMessage;
                             return RequestStatus.Failure;
@@ -101,7 +101,7 @@ namespace Zenmetor.GameSpy {
                 switch (state)
                 {
                     case Gamespy.Common.RequestState.Complete:
-                        if(_dataTable.Result != Gamespy.CloudStorage.CloudStorageResult.Success) {
+                        if(_dataTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError) {
                             failureCode = _dataTable.Result.ToString();
                             failureDetails = _dataTable.ResultMessage;
                             return RequestStatus.Failure;

@@ -483,7 +483,7 @@ public class PopupLogin
         saveData.Add("push_token", string.Empty);
         playerData.Add("player_name", _nickName);
         UserIdentity ownIdentity = new UserIdentity(GameSpyObject.GameSpy.account.Authenticate_ProfileId, _nickName);
-        GameSpyObject.Instance.PVPDataManager.SetOwnData(ownIdentity, playerData);
+        GameSpyObject.Instance.PVPDataManager.SetOwnData(ownIdentity, playerData, -1);
         WriteSaveDataRequest writeRequest = new WriteSaveDataRequest(_gameSpy, "player_data_and", saveData);
         _writeQR = GameSpyObject.Instance.queueRequest(writeRequest, GameSpyObject.FailureAction.RESTART);
         _currentState = AuthState.WRITING_SAVE_DATA;    

@@ -33,20 +33,20 @@ public class BTGTutorialFunctions : TutorialFunctions {
         int index = 0;
         for (int i = 0; i < gangstersIds.Length; ++i) {
             DataGangster dataGangster = (DataGangster)GameManager.instance.database[gangstersIds[i]];
-            if (!dataGangster) {
+            if (dataGangster == null) {
                 continue;
             }
             CardGangster cardGangster = GameManager.instance.profile.AddGangster(dataGangster);
             GameManager.instance.profile.gangsterDeck.SetItem(cardGangster, index++);
         }
 
-        CombatRules.InitFutureCombat(ids[0]);
+        CombatRules.InitFutureCombat(ids[0], null, CombatRules.CombatMode.PVE, null);
 
         GameManager.instance.GoToState(GameManager.State.COMBAT);
 
         Tutorial.FinishFunctionIfExist("LoadCombat");
 
-        GameManager.instance.ShowPlayhaven("tutorial_start");
+        GameManager.instance.ShowPlayhaven("tutorial_start", false);
         
         GameAnalytics.LevelUpDistribution(1, 1);
     }
@@ -259,8 +259,8 @@ public class BTGTutorialFunctions : TutorialFunctions {
 
                 gui.HideAll();
 
-                DataTable dataTable = GameManager.instance.config.FindTable("Tutorial.xls", "Messages");
-                DataRow dataRow = dataTable.FindRow("StepGiveOrders");
+                Table dataTable = GameManager.instance.config.FindTable("Tutorial.xls", "Messages");
+                Table dataRow = dataTable.FindRow("StepGiveOrders");
                 string localized = dataRow.GetValue("Text param(locale)");
 
                 WindowManager.instance.ShowSimplePopup().Init(string.Empty, Zenmetor.Localization.Strings.GetString(localized), Zenmetor.Localization.Strings.GetString("IDS_TEXTS_BTN_OK"), null);

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using com.zenmetor.Texas;
-using TownCrashers;
 
 public class PopupFriends : WindowBackground {
 
@@ -186,7 +184,7 @@ public class PopupFriends : WindowBackground {
 		
 		GameSpyObject.Instance.FriendsManager.actionNewFriendAdded += UpdateNewFriendsNotificator;
 
-		PveEventData currentEvent = _gameManager.pveEvent.GetCurrentEvent();
+		DataEvent currentEvent = _gameManager.pveEvent.GetCurrentEvent();
 		if ( currentEvent == null )
 		{
 			Utils.CenterTabButtons(new TabButtonView[]{buttonTabFriends, buttonTabMessages, buttonTabSearch} );
@@ -455,7 +453,7 @@ public class PopupFriends : WindowBackground {
 
 	void OnShowMoreSlotPopup()
 	{
-		Dialogs.OnShowMoreSlotPopup();
+		Dialogs.OnShowMoreSlotPopup(null);
 	}
 	
 	void OnFilterChange()
@@ -517,7 +515,7 @@ public class PopupFriends : WindowBackground {
 					}
 				);
 		}
-		popup.InitCloseButton();
+		popup.InitCloseButton(null);
 	}
 
 	void Unfriend()
@@ -530,7 +528,7 @@ public class PopupFriends : WindowBackground {
 						_profile.recentPartners.UserStatusChanged( userIdentity.uniqueNick );
 						InitContentFriends();
 					} );
-		popup.InitCloseButton();
+		popup.InitCloseButton(null);
 	}
 	
 	void UpdateMessagesNotificator( int numOfUnreadMessages )

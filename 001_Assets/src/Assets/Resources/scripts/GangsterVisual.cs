@@ -1,6 +1,4 @@
 using System.Collections;
-using Evvotor.Shared.Combat.Core;
-using Constants;
 using Zenmetor.Localization;
 using UnityEngine;
 

@@ -70,7 +70,7 @@ public class ActionsManager : MonoBehaviour {
 			return string.Empty;
 		}
 		Table passiveTable = GameManager.instance.config.FindTable("Abilities.xls", 0);
-		Row passiveRow = passiveTable.FindRow(actionId);
+		Table passiveRow = passiveTable.FindRow(actionId);
 		return passiveRow.GetValue("Weapon");
 	}
 
@@ -91,7 +91,7 @@ public class ActionsManager : MonoBehaviour {
 			_actions.Add(value);
 		}
 		if (g.passiveAbilityName != string.Empty && g.SceneSide == CombatSpawner.ourSide) {
-			if ((g.SceneId == 4 && GameManager.instance.profile.combatResult.Partner != null && GameManager.instance.profile.combatResult.Partner.GetRelation() == Relation.Friendship) || g.SceneId == 0) {
+			if ((g.SceneId == 4 && GameManager.instance.profile.combatResult.Partner != null && GameManager.instance.profile.combatResult.Partner.GetRelation() == Relation.FRIEND) || g.SceneId == 0) {
 				FunctionAction value2 = Instantiate(passiveActionPrefab) as FunctionAction;
 				_table.FillObject(value2, g.passiveAbilityName);
 				value2.transform.parent = transform;

@@ -33,4 +33,6 @@ public class DataCategory : Data, IFillableFromTable
 
     public static string path { get { return "Assets/Database/Categories/Items"; } }
     public static string listPath { get { return "Assets/Database/Categories/CategoriesList.asset"; } }
+
+    public const string ELITE = "ELITE";
 }

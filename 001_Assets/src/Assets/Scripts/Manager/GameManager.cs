@@ -28,6 +28,7 @@ public class GameManager : MonoBehaviour
         TEST2,
         TEST3,
         TEST4,
+        NONE,
     };
 
     public bool delayTapjoyReward = false;
@@ -183,7 +184,7 @@ public class GameManager : MonoBehaviour
             while (table.NextRow())
             {
                 ItemType item = new ItemType();
-                item.FillFromTable(table);
+                ((IFillableFromTable)item).FillFromTable(table);
                 database.AddItem(item);
             }
         }
@@ -1258,7 +1259,7 @@ public class GameManager : MonoBehaviour
     {
         lock (_lock)
         {
-            return Load(null);
+            return Load((SaveDocument)null);
         }
     }
 
@@ -1555,7 +1556,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.RequestPurchase(info, Zenmetor.Plugins.AInAppPurchase.ItemType.ConsumableProduct, null);
+            Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.RequestPurchase(info, Zenmetor.Plugins.AInAppPurchase.ItemType.InAppPurchaseUnmanaged, null);
         }
     }
 

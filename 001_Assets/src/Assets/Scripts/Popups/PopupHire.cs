@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using AJavaTools;
+using static AJavaTools;
 using Zenmetor.Localization;
 using Zenmetor.UnityBuildSystem;
 
@@ -59,7 +59,7 @@ public class PopupHire : WindowBackground
         scrollListPacks.extraEndSpacing = (Utils.GetUICameraWidth() - 138.5938f) * 0.5f - 1f;
         scrollListPacks.AddItemSnappedDelegate(CalculateCurrentPage);
 
-        _hirePackContent = CreatePrefab(hirePackContentPrefab, pvtList.transform);
+        _hirePackContent = CreatePrefab<HirePackContent>(hirePackContentPrefab, pvtList.transform);
         _hirePackContent.actionAnimRotateFinished = HireAnimFinished;
         _hirePackContent.actionAnimShineStarted = ShineAnimStarted;
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BattleMode = CombatRules.CombatMode;
 
 public static class GameAnalytics
 {

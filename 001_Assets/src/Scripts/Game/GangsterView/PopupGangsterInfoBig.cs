@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using com.zenmetor.Texas;
 
 public class PopupGangsterInfoBig : WindowModal
 {

@@ -235,7 +235,7 @@ public class ActionsFunctions : MonoBehaviour
     public void ChangeCooldown(FunctionAction p)
     {
         post.ChangeActiveActionParam("cooldownTurns", p);
-        post.MessageToActionAbilities("OnResetAbilityCounter", p.target, true, p.actionsManager);
+        post.MessageToActionAbilities("OnResetAbilityCounter", p.target, true, p.actionsManager, null);
     }
 
     public void ChangeCooldownFinish(FunctionAction p)
@@ -291,7 +291,7 @@ public class ActionsFunctions : MonoBehaviour
 
     public void ResetAbilityCounter(FunctionAction p)
     {
-        post.MessageToActionAbilities("OnResetAbilityCounter", p.target, p.IsPassive() == false, p.actionsManager);
+        post.MessageToActionAbilities("OnResetAbilityCounter", p.target, p.IsPassive() == false, p.actionsManager, null);
     }
 
     public void PassiveReduceAbilityCounter(FunctionAction p)

@@ -46,7 +46,7 @@ public class PopupCombatPoints : WindowInventory
 		textStatus.Text = Zenmetor.Localization.Strings.GetString((partner.GetRelation() == Relation.FRIEND || partner.GetRelation() == Relation.INVITED_FRIEND) ? "IDS_TEXTS_FRIEND" : "IDS_TEXTS_EXPLORER");
 		if (partner.GetRelation() == Relation.FRIEND || partner.GetRelation() == Relation.INVITED_FRIEND)
 		{
-			buttonInvite.SetVisible(visible: false);
+			buttonInvite.SetVisible(value: false);
 			textInvite.Hide(state: true);
 			textStatus.SetColor(Color.white);
 		}

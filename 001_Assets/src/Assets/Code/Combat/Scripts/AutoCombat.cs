@@ -1,5 +1,4 @@
 using UnityEngine;
-using CombatPlayerAI;
 
 [System.Serializable]
 public class AutoCombat : IFillableFromTable

@@ -93,7 +93,7 @@ public class FunctionAction : MonoBehaviour, IFillableFromTable {
 			}
 		}
 		if (effect.FunctionIsCalledByShot()) {
-			target.g1.post.MessageToWeaponVisual("ClearExplosionAction", target.g1.SceneSide, target.g1.SceneId);
+			target.g1.post.MessageToWeaponVisual("ClearExplosionAction", target.g1.SceneSide, target.g1.SceneId, null);
 		}
 	}
 

@@ -212,10 +212,10 @@ public class CombatRules : MonoBehaviour
 		}
 		if ((bool)PVPBattleSession.Instance)
 		{
-			PVPBattleSession.LastResult lastResult = (combat.WasVictory() ? PVPBattleSession.LastResult.WON : PVPBattleSession.LastResult.LOST);
+			PVPBattleSession.LastResult lastResult = (combat.WasVictory() ? PVPBattleSession.LastResult.WIN : PVPBattleSession.LastResult.LOSS);
 			PVPBattleSession.Instance.lastGameResult = lastResult;
 		}
-		PVECoopHelper.FightDone(result.Partner, combat.WasVictory() ? PVPBattleSession.LastResult.WON : PVPBattleSession.LastResult.LOST, out result.pointsWereRecieved);
+		PVECoopHelper.FightDone(result.Partner, combat.WasVictory() ? PVPBattleSession.LastResult.WIN : PVPBattleSession.LastResult.LOSS, out result.pointsWereRecieved);
 		CommonLogger.CombatEnd(result, combat, GameManager.instance.profile);
 		if (!combat.WasVictory())
 		{

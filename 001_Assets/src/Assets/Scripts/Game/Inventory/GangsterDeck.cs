@@ -111,6 +111,25 @@ public class GangsterDeck : IEnumerable
         saveObject[SAVE_PROPERTY] = saveArray;
     }
 
+    public void Load( SaveObject saveObject, Inventory< CardGangster > inventory )
+    {
+        Reset();
+
+        SaveArray saveArray = saveObject == null ? null : saveObject[SAVE_PROPERTY] as SaveArray;
+        for ( int index = 0; saveArray != null && index < saveArray.Count && index < PLAYER_DECK_SIZE; ++index )
+        {
+            string id = (string)saveArray[index];
+            _items[index] = string.IsNullOrEmpty( id ) ? null : inventory[id];
+        }
+
+        if ( _items[0] == null )
+        {
+            _items[0] = GetFirstUnusedGangsterOrCreateNew( inventory );
+        }
+
+        OnPowerChanged();
+    }
+
     private CardGangster GetFirstUnusedGangsterOrCreateNew( Inventory< CardGangster > inventory )
     {
         DataGangster    defaultGangster = CardGangster.CreateDefaultCard();

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Text.RegularExpressions;
 using Zenmetor.Localization;
+using Zenmetor.Plugins.ASocial;
 
 public class PopupCreateName : WindowModal
 {

@@ -177,9 +177,9 @@ public class PopupPartnersList : WindowBackground
 			}
 		}
 		
-		foreach (SelectableCard partner in _partnersList)
+		foreach (SelectableCard partnerCard in _partnersList)
 		{
-			partner.selected = false;
+			partnerCard.selected = false;
 		}
 		
 		if (!selectedCard.scard.selected)

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Zenmetor.Plugins.AAds;
-using Zenmetor.Plugins.AScore;
 using Zenmetor.Plugins.ASocial;
 
 public class PopupPostCombat : WindowBackground
@@ -209,7 +208,7 @@ public class PopupPostCombat : WindowBackground
 
 	    if (!AJavaTools.Properties.IsBuildTStore() && (_profile.combatResult.mapJustCompleted != null))
         {
-            if (GameManager.instance.profile.RateMeState == PlayerProfile.RateMeStateType.NotRated)
+            if (GameManager.instance.profile.RateMeState == PlayerProfile.RateMeStateType.UnRated)
             {
                 System.Action rateMePopupAction = () =>
                 {

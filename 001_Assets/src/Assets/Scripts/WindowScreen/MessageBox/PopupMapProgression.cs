@@ -1,6 +1,5 @@
 using UnityEngine;
-using AJavaTools;
-using MessageBox;
+using static AJavaTools;
 using System;
 using Zenmetor.Localization;
 

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using AJavaTools;
+using static AJavaTools;
 using Zenmetor.UnityBuildSystem;
 using Zenmetor.Localization;
 using Zenmetor.DynamicContentPipeline;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Zenmetor.Localization;
-using AJavaTools;
-using getjar;
-using Hime.AppirevTab;
+using static AJavaTools;
 
 public class PopupNotEnoughCash : WindowModal
 {

@@ -77,7 +77,7 @@ public class PopupSimple : WindowModal
     public void Init(string title, string message, 
                     string buttonLabelLeft, Action eventTapLeft, 
                     string buttonLabelCenter, Action eventTapCenter, 
-                    string buttonLabelRight, Action eventTapRight, int backButtonPos)
+                    string buttonLabelRight, Action eventTapRight, int backButtonPos = 0)
     {
         InitContent(title, message);
         buttonLeft.Init(buttonLabelLeft, eventTapLeft);
@@ -93,7 +93,7 @@ public class PopupSimple : WindowModal
     }
 
     //2 кнопки
-    public void Init(string title, string message, string buttonLabelLeft, Action eventTapLeft, string buttonLabelRight, Action eventTapRight, int backButtonPos)
+    public void Init(string title, string message, string buttonLabelLeft, Action eventTapLeft, string buttonLabelRight, Action eventTapRight, int backButtonPos = 2)
     {
         InitContent(title, message);
 

@@ -1,6 +1,5 @@
 using System.Security.Policy;
 using UnityEngine;
-using Evolution.EncodedString;
 using Zenmetor.Localization;
 
 public class WindowScoreDescription : WindowExpandedDescription

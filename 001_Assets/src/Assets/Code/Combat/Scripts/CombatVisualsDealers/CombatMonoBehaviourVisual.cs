@@ -59,7 +59,7 @@ public class CombatMonoBehaviourVisual : CombatMonoBehaviour
 	public virtual void OnShowEffect(EffectInfo info)
 	{
 		if (info.resource != string.Empty) {
-			GameObject go = _raysStore.LoadEffect(info.resource);
+			GameObject go = _raysStore.LoadEffect(info.resource, false);
 			Transform t = go.transform;	
 			t.parent = _raysStore.transform;
 			t.localPosition = transform.position;

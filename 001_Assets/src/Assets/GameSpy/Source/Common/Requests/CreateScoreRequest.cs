@@ -27,7 +27,7 @@ namespace Zenmetor.GameSpy
             RequestState state = _scoreTable.CreateRecord(_scoreRecord);
             switch (state) {
                 case RequestState.Complete:
-                    if (_scoreTable.Result != Gamespy.CloudStorage.CloudResult.gcv_SUCCESS) {
+                    if (_scoreTable.Result != Gamespy.CloudStorage.SakeRequestResult.NoError) {
                         failureCode = _scoreTable.Result.ToString();
                         failureDetails = _scoreTable.ResultMessage;
                         return RequestStatus.Failure;

@@ -36,7 +36,7 @@ namespace Zenmetor.GameSpy
             RequestState state = _dataTable.DeleteRecord(_recordIds[_currentRecordToDismiss]);
             switch (state) {
                 case RequestState.Complete:
-                    if (_dataTable.Result != CloudResult.gcv_SUCCESS) {
+                    if (_dataTable.Result != SakeRequestResult.NoError) {
                         failureCode = _dataTable.Result.ToString();
                         failureDetails = _dataTable.ResultMessage;
                         return RequestStatus.Failure;

@@ -48,7 +48,7 @@ namespace Zenmetor.GameSpy
                     RequestState getState = _dataTable.Search(_fieldNames, _filter, null, null, 50, 1);
                     switch (getState) {
                         case RequestState.Complete:
-                            if (_dataTable.Result != CloudResult.gcv_SUCCESS) {
+                            if (_dataTable.Result != SakeRequestResult.NoError) {
                                 failureCode = _dataTable.Result.ToString();
                                 failureDetails = _dataTable.ResultMessage;                                
                                 return RequestStatus.Failure;
@@ -93,7 +93,7 @@ namespace Zenmetor.GameSpy
                     RequestState state = _dataTable.DeleteRecord(_recordIds[_currentRecordToUpdate]);
                     switch (state) {
                         case RequestState.Complete:
-                            if (_dataTable.Result != CloudResult.gcv_SUCCESS) {
+                            if (_dataTable.Result != SakeRequestResult.NoError) {
                                 failureCode = _dataTable.Result.ToString();
                                 failureDetails = _dataTable.ResultMessage;
                                 return RequestStatus.Failure;

@@ -75,7 +75,7 @@ namespace Zenmetor.GameSpy
             RequestState state = _dataTable.Search(_fieldNames, _filter, null, null, _numToQuery, 1);
             switch (state) {
                 case RequestState.Complete:
-                    if (_dataTable.Result != CloudResult.gcv_SUCCESS) {
+                    if (_dataTable.Result != SakeRequestResult.NoError) {
                         failureCode = _dataTable.Result.ToString();
                         failureDetails = _dataTable.ResultMessage;
                         return RequestStatus.Failure;

@@ -52,7 +52,7 @@ namespace Zenmetor.GameSpy {
             switch (state)
             {
                 case RequestState.Complete:
-                    if (_dataTable.Result != CloudResult.gcv_SUCCESS)
+                    if (_dataTable.Result != SakeRequestResult.NoError)
                     {
                         failureCode = _dataTable.Result.ToString();
                         failureDetails = _dataTable.ResultMessage;

@@ -45,7 +45,7 @@ namespace Zenmetor.GameSpy
             RequestState state = _dataTable.UpdateRecord(_recordIds[_currentRecordToMarkAsRead], _records[_currentRecordToMarkAsRead]);
             switch (state) {
                 case RequestState.Complete:
-                    if (_dataTable.Result != CloudResult.gcv_SUCCESS) {
+                    if (_dataTable.Result != SakeRequestResult.NoError) {
                         failureCode = _dataTable.Result.ToString();
                         failureDetails = _dataTable.ResultMessage;
                         return RequestStatus.Failure;

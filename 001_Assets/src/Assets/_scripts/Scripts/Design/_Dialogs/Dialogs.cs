@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Zenmetor.Localization;
-using LitJson;
 
 public partial class Dialogs
 {

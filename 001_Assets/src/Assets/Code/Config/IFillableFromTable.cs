@@ -1,0 +1,4 @@
+public interface IFillableFromTable
+{
+	bool FillFromTable(Table table);
+}

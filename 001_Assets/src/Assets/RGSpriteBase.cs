@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RGSpriteBase : MonoBehaviour
+{
+	public float width;
+	public float height;
+}

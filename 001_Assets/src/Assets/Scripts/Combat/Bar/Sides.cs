@@ -1,0 +1,5 @@
+public enum Sides
+{
+	ATTACKER,
+	DEFENDER
+}

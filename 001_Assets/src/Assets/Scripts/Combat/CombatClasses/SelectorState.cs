@@ -1,0 +1,7 @@
+public enum SelectorState
+{
+	NONE,
+	ATTACK,
+	SUPPORT,
+	ACTION
+}

@@ -1,0 +1,7 @@
+public enum INFO_TYPE
+{
+	LEVEL,
+	DAMAGE,
+	HEALTH,
+	COST
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Prefs
+{
+	public bool pushNotification;
+	public bool wasAutoCombatTutorial;
+}

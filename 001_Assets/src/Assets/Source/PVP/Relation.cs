@@ -1,0 +1,6 @@
+public enum Relation
+{
+	FRIEND,
+	INVITED_FRIEND,
+	EXPLORER
+}

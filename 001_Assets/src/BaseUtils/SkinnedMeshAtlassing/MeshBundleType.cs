@@ -1,0 +1,5 @@
+public enum MeshBundleType
+{
+	Regular,
+	Skinned
+}

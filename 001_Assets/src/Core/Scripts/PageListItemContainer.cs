@@ -1,0 +1,4 @@
+public class PageListItemContainer : UIListItemContainer
+{
+	public int itemIndex = -1;
+}

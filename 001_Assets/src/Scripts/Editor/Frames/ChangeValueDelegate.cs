@@ -1,0 +1,1 @@
+public delegate void ChangeValueDelegate(float part);

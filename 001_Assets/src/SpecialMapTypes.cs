@@ -1,0 +1,6 @@
+public enum SpecialMapTypes
+{
+	SPECIAL_WEEKLY,
+	SPECIAL_ENHANCE,
+	SPECIAL_EVO
+}

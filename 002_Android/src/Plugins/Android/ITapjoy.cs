@@ -1,0 +1,7 @@
+namespace Zenmetor.Plugins.AInAppPurchase.Dependencies
+{
+    internal interface ITapjoy
+    {
+        void ActionComplete(string actionId);
+    }
+} // namespace Zenmetor.Plugins.AInAppPurchase.Dependencies

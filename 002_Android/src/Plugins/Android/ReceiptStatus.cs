@@ -1,0 +1,8 @@
+namespace Zenmetor.Plugins.AInAppPurchase
+{
+    public enum ReceiptStatus
+    {
+        Verified,
+        Rejected,
+    }
+} // namespace Zenmetor.Plugins.AInAppPurchase

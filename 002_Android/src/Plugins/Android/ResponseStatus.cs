@@ -1,0 +1,9 @@
+namespace Zenmetor.Plugins.AInAppPurchase
+{
+    public enum ResponseStatus
+    {
+        Successful,
+        Failed,
+        Cancel,
+    }
+} // namespace Zenmetor.Plugins.AInAppPurchase

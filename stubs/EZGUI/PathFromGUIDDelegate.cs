@@ -1,0 +1,2 @@
+// Stand-in for SpriteManager 2's PathFromGUIDDelegate (SM2 atlas builder).
+public delegate string PathFromGUIDDelegate(string guid);

@@ -1,0 +1,12 @@
+// Stand-in for Gamespy.Qr.QrResult (GameSpy SDK): the result of an account call.
+namespace Gamespy.Qr
+{
+	public enum QrResult
+	{
+		Success,
+		UniqueNicknameAlreadyInUse,
+		UserFoundForEmailButNotSamePassword,
+		UserNotFound,
+		InvalidPassword
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in for GWSubscriptionRecommendation_Unity (the GWallet SDK): a recommended store subscription.
+public class GWSubscriptionRecommendation_Unity
+{
+	public string m_storeSkuCode;
+	public string m_displayUrl;
+}

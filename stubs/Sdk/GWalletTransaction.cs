@@ -1,0 +1,15 @@
+// Stand-in for GWalletTransaction (the GWallet SDK): the transaction codes sent with each balance change.
+public enum GWalletTransaction
+{
+	CREDIT_GC_PURCHASE,
+	CREDIT_IN_GAME_AWARD,
+	CREDIT_NEW_PLAYER_CURRENCY,
+	CREDIT_TAPJOY_AWARD,
+	CREDIT_SPONSOR_PAY_AWARD,
+	CREDIT_AD_COLONY_AWARD,
+	CREDIT_FLURRY_AWARD,
+	CREDIT_GIFTING_AWARD,
+	CREDIT_SC,
+	DEBIT_SC,
+	DEBIT_IN_APP_PURCHASE,
+}

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.MeshRenderer (Unity engine): renders the MeshFilter's mesh; draws nothing.
+namespace UnityEngine
+{
+	public class MeshRenderer : Renderer
+	{
+		internal override Mesh BoundsMesh()
+		{
+			MeshFilter filter = GetComponent<MeshFilter>();
+			return filter != null ? filter.sharedMesh : null;
+		}
+	}
+}

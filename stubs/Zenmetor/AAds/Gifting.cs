@@ -1,0 +1,32 @@
+// Stand-in for Zenmetor.Plugins.AAds.Gifting (the maker's gifting plug-in): not supported on this device, so no
+// gift comes unless a test raises one (RaiseRewardsReceived).
+using System;
+
+namespace Zenmetor.Plugins.AAds
+{
+	public static class Gifting
+	{
+		public static event EventHandler<RewardsReceivedEventArgs> RewardsReceived;
+
+		public static bool Supported
+		{
+			get { return false; }
+		}
+
+		public static void RaiseRewardsReceived(RewardsReceivedEventArgs e)
+		{
+			if (RewardsReceived != null)
+			{
+				RewardsReceived(null, e);
+			}
+		}
+
+		public static void Init()
+		{
+		}
+
+		public static void Launch()
+		{
+		}
+	}
+}
