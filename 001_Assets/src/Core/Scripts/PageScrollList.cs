@@ -300,10 +300,6 @@ public class PageScrollList : MonoBehaviour
 		go.name = _itemPrefab.name;
 		go.transform.parent = mover.transform;
 		go.transform.localPosition = Vector3.zero;
-		if (!gameObject.active)
-		{
-			go.SetActiveRecursively(false);
-		}
 		PageListItemContainer item = go.GetComponent<PageListItemContainer>();
 		if (item == null)
 		{

@@ -72,7 +72,7 @@ public class WindowManager : MonoHelper
 			waitIndicator = CreatePrefab("LoadingIndicator", transform);
 		}
 		_waitIndicatorPosition = waitIndicator.transform.localPosition;
-		waitIndicator.SetActiveRecursively(false);
+		SetWaitIndicator(false, _waitIndicatorPosition, false);
 	}
 
 	private void OnDestroy()
