@@ -2,6 +2,8 @@
 // and hidden state; its render camera defaults to the UIManager's camera. Draws nothing.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	public enum ANCHOR_METHOD

@@ -114,16 +114,10 @@ namespace UnityEngine
 
 		internal Component AddComponent(Type type)
 		{
-			foreach (System.Reflection.CustomAttributeData a in type.GetCustomAttributesData())
+			foreach (RequireComponent a in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (a.AttributeType.Name != "RequireComponent")
-					continue;
-				foreach (System.Reflection.CustomAttributeTypedArgument arg in a.ConstructorArguments)
-				{
-					Type required = arg.Value as Type;
-					if (required != null && GetComponent(required) == null)
-						AddComponent(required);
-				}
+				if (a.m_Type0 != null && GetComponent(a.m_Type0) == null)
+					AddComponent(a.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);

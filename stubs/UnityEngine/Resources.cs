@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources (Unity engine): a text file under a Resources folder of the project (or one the host added)
 // as a TextAsset, else a prefab the host registered, else a blank placeholder of the asked type; a placeholder prefab is named
-// after the path's last part and carries the MonoBehaviour class of that name, if any, with blank placeholders in its serialised fields.
+// after the path's last part and carries the MonoBehaviour class of that name, if any, with blank placeholders in its serialised fields
+// (a field of a type the class requires on its GameObject points at that component).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -161,6 +162,8 @@ namespace UnityEngine
 							continue;
 						if (type == typeof(GameObject))
 							f.SetValue(target, Child(owner, f.Name));
+						else if (Requires(target, type))
+							f.SetValue(target, owner.GetComponent(type));
 						else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 						{
 							GameObject child = Child(owner, f.Name);
@@ -171,7 +174,10 @@ namespace UnityEngine
 						}
 					}
 					else if (value != null)
-						continue;
+					{
+						if (EngineHost.IsSerializableClass(type) && depth < PlaceholderDepth)
+							Fill(value, owner, depth + 1);
+					}
 					else if (type == typeof(string))
 						f.SetValue(target, "");
 					else if (type.IsArray)
@@ -186,6 +192,16 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static bool Requires(object target, Type type)
+		{
+			foreach (RequireComponent a in target.GetType().GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (type.IsAssignableFrom(a.m_Type0))
+					return true;
+			}
+			return false;
 		}
 
 		static Type Script(string name)
