@@ -29,6 +29,7 @@ public static class Scenes
 			}
 		}
 		EngineHost.Build(Prefabs);
+		EngineHost.Build(() => CombatPrefabs(config));
 		EngineHost.Build(BootScene);
 	}
 
@@ -75,9 +76,36 @@ public static class Scenes
 		MultiPrefabsController bankRow = Blank<MultiPrefabsController>();
 		bankRow.prefabs = new GameObject[] { Prefab<CurrencyStoreFrontItem>("StoreCurrency").gameObject };
 		Window<PopupBank>().scrollList._itemPrefab = bankRow.gameObject;
+		Window<PopupHire>().scrollListPacks._itemPrefab = Blank<CardPackView>().gameObject;
 		PopupGangsters gangsters = Window<PopupGangsters>();
-		foreach (PageScrollList list in new PageScrollList[] { gangsters.scrollListAll, gangsters.scrollList, gangsters.scrollListDeck })
+		foreach (PageScrollList list in new PageScrollList[] { gangsters.scrollList, gangsters.scrollListDeck })
 			list._itemPrefab = Blank<CardGangsterView>().gameObject;
+		MultiPrefabsController gangRow = (MultiPrefabsController)Resources.Load("Prefabs/GangRow/MultiPrefabsController", typeof(MultiPrefabsController));
+		gangRow.gameObject.AddComponent<PageListItemContainer>();
+		gangRow.prefabs = new GameObject[] { Blank<CardGangsterView>().gameObject };
+		gangsters.scrollListAll._itemPrefab = gangRow.gameObject;
+		foreach (SpriteText text in new SpriteText[] { gangsters.textCardValue, gangsters.textSelectGangster, gangsters.textNotification })
+			text.gameObject.AddComponent<Animation>();
+		PopupGangsterInfoBig gangsterInfo = Window<PopupGangsterInfoBig>();
+		gangsterInfo.textClass.gameObject.AddComponent<MultiPlacer>();
+		gangsterInfo.textDesc.gameObject.AddComponent<MultiPlacer>();
+		gangsterInfo.barXP.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam() };
+		gangsters.barXP.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam(), new SlicedProgressBar.BarParam() };
+		gangsters.training.gameObject.AddComponent<AnimatedXPBar>().bar = gangsters.barXP;
+		gangsters.buttonAction.content.AddComponent<SpriteText>();
+		CardGangsterView card = Blank<CardGangsterView>();
+		card.anim = card.gameObject.AddComponent<Animation>();
+		card.anim.GetClip("AnimCardFullTurn").AddEvent(new AnimationEvent { functionName = "RotateAnimFinished", time = 1f });
+		card.textInfo.gameObject.AddComponent<Animation>();
+		EngineHost.RegisterPrefab("UIPrefabs/CardGangsterView", card.gameObject);
+		AnimEventCatcher cardShine = Blank<AnimEventCatcher>();
+		cardShine.gameObject.AddComponent<Animation>().clip.AddEvent(new AnimationEvent { functionName = "Event1", time = 1f });
+		EngineHost.RegisterPrefab("UIPrefabs/FX/Card/CardUnlockFxPrefab", cardShine.gameObject);
+		gangsters.ahNewSlots.scrollList = gangsters.scrollListAll;
+		Window<EvoCardGangsterView>().gameObject.AddComponent<Animation>();
+		GameObject slotGlow = (GameObject)Resources.Load("Prefabs/SlotGlowFxPrefab", typeof(GameObject));
+		slotGlow.AddComponent<Animation>();
+		EngineHost.RegisterPrefab("UIPrefabs/FX/SlotUnlock/SlotGlowFxPrefab", slotGlow);
 		PopupDailyBonus dailyBonus = Window<PopupDailyBonus>();
 		foreach (SpriteText text in new SpriteText[] { dailyBonus.textReward1, dailyBonus.textReward2, dailyBonus.textReward3 })
 			text.gameObject.AddComponent<Animation>();
@@ -92,12 +120,44 @@ public static class Scenes
 		screen.width = 1024f;
 		screen.height = 768f;
 		connection.loadingScreens = new LoadingScreenInfo[] { screen };
+		PopupSimple simple = Window<PopupSimple>();
+		simple.buttonLeft.button.gameObject.name = "buttonLeft";
+		simple.buttonRight.button.gameObject.name = "buttonRight";
+
+		BuildingController building = Blank<BuildingController>();
+		building.gameObject.AddComponent<BuildingHouse>();
+		building.geometry.AddComponent<BoxCollider>();
+		building.textEnergy.gameObject.AddComponent<MultiPlacer>().positions = new Vector3[1];
+		building.imageBack.gameObject.AddComponent<Animation>();
+		building.imageIcon.gameObject.AddComponent<Animation>();
+		Window<PopupPartnersList>().scrollListPartners._itemPrefab = Blank<CardGangsterView>().gameObject;
+		Window<PopupPrecombat>().scrollListDeck._itemPrefab = Blank<CardGangsterView>().gameObject;
+		PopupFriends friends = Window<PopupFriends>();
+		friends.scrollList._itemPrefab = Blank<CardGangsterView>().gameObject;
+		ILMessage message = Blank<ILMessage>();
+		message.button.scriptWithMethodToInvoke = message;
+		message.button.methodToInvoke = "OnExpand";
+		friends.pageMessages.scrollList._itemPrefab = message.gameObject;
+		WindowMessageDescription messageWindow = Blank<WindowMessageDescription>();
+		messageWindow.buttonClose.scriptWithMethodToInvoke = messageWindow;
+		messageWindow.buttonClose.methodToInvoke = "OnClose";
+		friends.pageMessages.windowDescriptionPrefab = messageWindow.gameObject;
+		ILLBRecord record = Blank<ILLBRecord>();
+		record.button.scriptWithMethodToInvoke = record;
+		record.button.methodToInvoke = "OnExpand";
+		friends.pageLeaderboards.scrollList._itemPrefab = record.gameObject;
+		WindowScoreDescription scoreWindow = Blank<WindowScoreDescription>();
+		scoreWindow.buttonClose.scriptWithMethodToInvoke = scoreWindow;
+		scoreWindow.buttonClose.methodToInvoke = "OnClose";
+		friends.pageLeaderboards.windowDescriptionPrefab = scoreWindow.gameObject;
 
 		GameObject tutorial = new GameObject("Tutorial");
 		tutorial.AddComponent<Tutorial>();
 		tutorial.AddComponent<BTGTutorialFunctions>();
 		TutorialGUI gui = tutorial.AddComponent<TutorialGUI>();
 		gui.screenPrefab = Blank<TutorialScreen>();
+		gui.screenPrefab.gameObject.AddComponent<Animation>();
+		gui.screenPrefab.nextButton.gameObject.AddComponent<SlicedButtonView>();
 		gui.tipPrefab = Blank<TutorialTip>();
 		gui.progressItemPrefab = Blank<TutorialProgressItem>();
 		gui.progressBarPrefab = (GameObject)Resources.Load("Prefabs/TutorialProgressBar", typeof(GameObject));
@@ -107,6 +167,22 @@ public static class Scenes
 		gui.fade.gameObject.AddComponent<UIButton>();
 		gui.selectionAnimation = (AnimationClip)Resources.Load("Animations/TutorialBlinking", typeof(AnimationClip));
 		EngineHost.RegisterPrefab("Tutorial", tutorial);
+		foreach (string tabs in new string[] { "PopupGangsters", "PopupHire", "PopupMore", "PopupFriends", "PopupLeaderboards" })
+			foreach (TabButtonView tab in ((GameObject)Resources.Load("UIPrefabs/" + tabs, typeof(GameObject))).GetComponentsInChildren<TabButtonView>())
+				tab.notificator.imageBack.width = Notificator.IMAGE_VALUE_BACK_MIN_WIDTH;
+		PopupMore more = Window<PopupMore>();
+		more.helpPrefab.AddComponent<SlicedSprite>();
+		Part<SpriteText>("text", more.helpPrefab.transform);
+		more.buttonInfoLeft.name = "buttonInfo1";
+		more.buttonInfoRight.name = "buttonInfo2";
+		more.buttonInfoLeft.gameObject.AddComponent<BoxCollider>();
+		more.buttonInfoRight.gameObject.AddComponent<BoxCollider>();
+		foreach (Settings settings in new Settings[] { more.settings, Window<PopupSettings>().settings })
+			foreach (SlicedProgressBar bar in new SlicedProgressBar[] { settings.barSFX, settings.barMusic })
+			{
+				bar.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam() };
+				bar.width = 60f;
+			}
 	}
 
 	static void BootScene()
@@ -131,6 +207,7 @@ public static class Scenes
 		menu.menuButtonsPrefab = Blank<MenuButtonsController>();
 		menu.statusBarPrefab = Blank<StatusBar>();
 		new GameObject("MapCamera").AddComponent<Camera>();
+		new GameObject("MapController").AddComponent<MapController>().buildingPrefab = Blank<BuildingController>().GetComponent<BuildingHouse>();
 	}
 
 	static void MapDistrict(TablesGroup config, string map)
@@ -144,8 +221,97 @@ public static class Scenes
 			if (buildings.GetValue("Map") == map)
 				Add(buildings.GetValue("Geometry"), root.transform);
 		}
-		MapController controller = Add("MapController", root.transform).AddComponent<MapController>();
-		controller.buildingPrefab = Blank<BuildingHouse>();
+	}
+
+	static void CombatPrefabs(TablesGroup config)
+	{
+		GameObject body = (GameObject)Resources.Load("Prefabs/Body", typeof(GameObject));
+		body.AddComponent<Animation>();
+		Part<Transform>("Mesh", body.transform).gameObject.AddComponent<SkinnedMeshRenderer>();
+		foreach (string bone in new string[] { "Hips", "GunPose", "GunPose02" })
+			Part<Transform>(bone, body.transform);
+		GameObject gun = (GameObject)Resources.Load("Prefabs/Gun", typeof(GameObject));
+		gun.AddComponent<MeshRenderer>();
+		Part<Transform>("Mesh", gun.transform).gameObject.AddComponent<MeshRenderer>();
+		Part<Transform>("FlareDummy", gun.transform);
+		for (int page = 0; page < 5; page++)
+			Register(config.FindTable("Clothes.xls", page), "Asset", body);
+		Register(config.FindTable("weapons.xls", 0), "asset", gun);
+
+		CombatGUI gui = Blank<CombatGUI>();
+		GangsterGUI gangsterGui = Blank<GangsterGUI>();
+		gangsterGui.gui3DPrefab = Blank<Gangster3DGUI>().gameObject;
+		foreach (Gangster3DGUI gui3D in new Gangster3DGUI[] { Blank<Gangster3DGUI>(), gangsterGui.gui3D })
+		{
+			gui3D.flyoff.gameObject.AddComponent<SpriteText>();
+			gui3D.flyoff.gameObject.AddComponent<Animation>();
+		}
+		gangsterGui.imageSelection.gameObject.AddComponent<Animation>();
+		gangsterGui.imageSelection.gameObject.AddComponent<MeshRenderer>();
+		gangsterGui.imageCounter.gameObject.AddComponent<Animation>();
+		gangsterGui.healthBar.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam(), new SlicedProgressBar.BarParam() };
+		gui.gangsterGUIPrefabs = new GameObject[] { gangsterGui.gameObject, gangsterGui.gameObject };
+		for (int side = 0; side < 2; side++)
+		{
+			gui.bar.pvtGangstersButtons[side] = Part<Transform>("Buttons" + side, gui.bar.transform);
+			for (int i = 1; i <= CombatSpawner.gangstersNumber; i++)
+				Part<Transform>("Button" + i, gui.bar.pvtGangstersButtons[side]);
+		}
+		foreach (CombatButtonView button in new CombatButtonView[] { gui.bar.buttonAttack, gui.bar.buttonCover, gui.bar.buttonSupport, gui.bar.buttonInfo, gui.bar.buttonAbility })
+			button.content.AddComponent<SpriteText>();
+		gui.buttonBlock.gameObject.AddComponent<UIButton>();
+		gui.popupBankMiniPrefab.transform.parent = null;
+		gui.popupBankMiniPrefab = Window<PopupBankMini>();
+		gui.bar.textTitle.gameObject.AddComponent<Animation>();
+		gui.bar.textCounters = new SpriteText[4];
+		gui.bar.imageAbilityIcons = new SlicedSprite[4];
+		for (int i = 0; i < 4; i++)
+		{
+			gui.bar.textCounters[i] = Part<SpriteText>("TextCounter" + i, gui.bar.transform);
+			gui.bar.imageAbilityIcons[i] = Part<SlicedSprite>("ImageAbility" + i, gui.bar.transform);
+		}
+		gui.bar.pvtAbilities = new GameObject[] { Part<Transform>("Abilities0", gui.bar.transform).gameObject, Part<Transform>("Abilities1", gui.bar.transform).gameObject };
+		gui.bar.textCardsDrop.gameObject.AddComponent<Animation>();
+		gui.bar.buttonNextTurn.gameObject.AddComponent<MultiPlacer>().positions = new Vector3[1];
+
+		GameObject spawnerPrefab = new GameObject("CombatSpawner");
+		CombatSpawner spawner = spawnerPrefab.AddComponent<CombatSpawner>();
+		RaysStore rays = Add("RaysStore", spawnerPrefab.transform).AddComponent<RaysStore>();
+		rays.rayPrefab = rays.critRayPrefab = rays.burstRayPrefab = rays.laserPrefab = Blank<GangsterRay>();
+		Part<Transform>("Mesh", Part<Transform>("Line", rays.rayPrefab.transform)).gameObject.AddComponent<MeshRenderer>();
+		EngineHost.RegisterPrefab("CombatSpawner", spawnerPrefab);
+		Clean<FunctionAction>();
+		Clean<ActiveAction>();
+		GangsterVisual visual = Blank<GangsterVisual>();
+		visual.gameObject.AddComponent<GangsterMover>();
+		spawner.gangsterVisualPrefabs = new GangsterVisual[] { visual, visual };
+		spawner.gangsterPrefab = Clean<Gangster>().gameObject;
+		spawner.gangsterPrefab.AddComponent<GangsterAICombat>();
+		spawner.weaponPrefab = Clean<Weapon>().gameObject;
+		spawner.supportCurvePrefab = Blank<RGSupportCurve>();
+		spawner.supportCirclePrefab = Blank<Transform>().gameObject;
+		spawner.modelPrefab = Blank<CharacterModelController>();
+		spawner.modelPrefab.gameObject.AddComponent<SkinnedMeshRenderer>();
+		spawner.weaponVisualPrefab = Blank<WeaponVisual>();
+		GameObject shotFx = (GameObject)Resources.Load("Prefabs/ShotFx", typeof(GameObject));
+		shotFx.AddComponent<ParticleSystem>();
+		spawner.weaponVisualPrefab.weaponShotFxPrefabs = new GameObject[] { shotFx, shotFx };
+	}
+
+	static T Clean<T>() where T : Component
+	{
+		T prefab = new GameObject(typeof(T).Name).AddComponent<T>();
+		EngineHost.RegisterPrefab("Prefabs/Clean/" + typeof(T).Name, prefab.gameObject);
+		return prefab;
+	}
+
+	static void Register(Table table, string column, GameObject prefab)
+	{
+		if (table == null)
+			return;
+		table.FindRow(0);
+		while (table.NextRow())
+			EngineHost.RegisterPrefab(table.GetValue(column), prefab);
 	}
 
 	static void CombatLocation()
@@ -159,12 +325,28 @@ public static class Scenes
 		new GameObject("CombatPost").AddComponent<CombatPost>();
 		new GameObject("CombatFinder").AddComponent<CombatFinder>();
 		new GameObject("Selector").AddComponent<Selector>();
-		new GameObject("ActionsManager").AddComponent<ActionsManager>();
-		GameObject spawner = new GameObject("CombatSpawner");
-		spawner.AddComponent<CombatSpawner>();
-		Add("RaysStore", spawner.transform).AddComponent<RaysStore>();
-		Add("OurGangsters", null);
-		Add("EnemyGangsters", null);
-		Add("FXs", Add("Decorations", null).transform);
+		ActionsManager actions = new GameObject("ActionsManager").AddComponent<ActionsManager>();
+		actions.gameObject.AddComponent<ActionsFunctions>();
+		actions.passiveActionPrefab = (FunctionAction)Resources.Load("Prefabs/Clean/FunctionAction", typeof(FunctionAction));
+		actions.activeActionPrefab = (ActiveAction)Resources.Load("Prefabs/Clean/ActiveAction", typeof(ActiveAction));
+		Object.Instantiate(Resources.Load("CombatSpawner")).name = "CombatSpawner";
+		foreach (string side in new string[] { "OurGangsters", "EnemyGangsters" })
+		{
+			GameObject spawns = Add(side, null);
+			for (int i = 0; i < CombatSpawner.gangstersNumber; i++)
+			{
+				GangsterSpawn spawn = Add("Spawn" + i, spawns.transform).AddComponent<GangsterSpawn>();
+				spawn.transform.position = new Vector3(i * 2f, 0f, side == "OurGangsters" ? -5f : 5f);
+				spawn.bornPoints = new Spawn[] { Add("Born", spawn.transform).AddComponent<Spawn>() };
+				spawn.wavePoints = new Spawn[] { Add("Wave0", spawn.transform).AddComponent<Spawn>(), Add("Wave1", spawn.transform).AddComponent<Spawn>() };
+			}
+		}
+		Add("Geometry", Add("FXs", Add("Decorations", null).transform).transform.parent);
+		Add("ShadowCastCamera", Add("CombatCommon", null).transform).AddComponent<Camera>().gameObject.AddComponent<ShadowController>();
+		GameObject camera = new GameObject("CombatCamera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<Animation>();
+		camera.AddComponent<CombatCamera>();
 	}
 }

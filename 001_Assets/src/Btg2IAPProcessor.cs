@@ -616,6 +616,7 @@ public class Btg2IAPProcessor : MonoBehaviour
 
 	public void OnDestroy()
 	{
+		Unregister();
 	}
 
     public void StartTransaction(string productId)

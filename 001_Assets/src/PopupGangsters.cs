@@ -743,7 +743,7 @@ public class PopupGangsters : WindowBackground
         switch (_curTabPage)
         {
             case TAB_PAGE.TRAIN:
-                Money trainCost = new Money(GameManager.instance.consts.trainingCost) * (float)_selectedGangster.level * (float)GetSelectedGangsterCount();
+                Money trainCost = _selectedGangster.data.trainPrice * (float)_selectedGangster.level * (float)GetSelectedGangsterCount();
                 if (!GameManager.instance.profile.IsMoneyEnough(trainCost))
                 {
                     ShowCashWarninigDialog(trainCost, _selectedGangster.level);
@@ -828,7 +828,7 @@ public class PopupGangsters : WindowBackground
                     }
                     FixCostOverflow();
                     GameManager.instance.Save();
-                    PlayEvolveAnimation(_selectedGangster, CardGangster.CreateGangsterCard(_selectedGangster.data.evolveResult.id));
+                    PlayEvolveAnimation(_selectedGangster, evolved);
                 }
                 break;
             case TAB_PAGE.SELL:
@@ -1431,7 +1431,6 @@ public class PopupGangsters : WindowBackground
             itemTr.position = Utils.SetVectorZ(itemTr.position, curtain.position.z - 1f);
             trs.Add(itemTr);
         }
-        cardRes.Init(_selectedGangster.data.evolveResult, _selectedGangster.data.id);
         CardGangsterView cardUIRes = this.CreatePrefab<CardGangsterView>("CardGangsterView", curtain);
         cardUIRes.transform.position = Utils.SetVectorZ(pvtCard.transform.position, curtain.position.z - 6f);
         cardUIRes.gameObject.SetActiveRecursively(false);

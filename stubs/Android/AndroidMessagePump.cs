@@ -23,6 +23,7 @@ namespace UnityEngine
 				GameObject go = new GameObject("AndroidMessagePump");
 				Object.DontDestroyOnLoad(go);
 				pump = go.AddComponent<AndroidMessagePump>();
+				queue.Clear();
 			}
 			Message message = new Message();
 			message.objectName = objectName;

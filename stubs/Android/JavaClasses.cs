@@ -93,12 +93,6 @@ namespace UnityEngine
 			return new IntPtr(index + 1);
 		}
 
-		public static object Dereference(IntPtr raw)
-		{
-			int index = raw.ToInt32() - 1;
-			return index >= 0 && index < references.Count ? references[index] : null;
-		}
-
 		private static object[] Unwrap(object[] args)
 		{
 			if (args == null)

@@ -122,11 +122,6 @@ public class SpriteText : MonoBehaviour
 			r.enabled = !state;
 	}
 
-	public bool IsHidden()
-	{
-		return hidden;
-	}
-
 	public void UpdateMesh()
 	{
 		MeshFilter mf = GetComponent<MeshFilter>();

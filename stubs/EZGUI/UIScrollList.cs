@@ -33,11 +33,6 @@ public class UIScrollList : MonoBehaviour
 		get { return selected; }
 	}
 
-	public float ScrollPosition
-	{
-		get { return scrollPos; }
-	}
-
 	public IUIListObject GetItem(int index)
 	{
 		return index >= 0 && index < items.Count ? items[index] : null;

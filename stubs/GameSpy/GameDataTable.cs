@@ -82,10 +82,10 @@ namespace Gamespy.CloudStorage
 
 		public RequestState GetCurrentTime()
 		{
-			GetCurrentTime_Time = DateTime.UtcNow;
-			Result = SakeRequestResult.NoError;
-			ResultMessage = string.Empty;
-			return RequestState.Complete;
+			double offset = 0;
+			RequestState state = Call(d => { offset = d.ClockOffsetSeconds; return SakeRequestResult.NoError; });
+			GetCurrentTime_Time = DateTime.UtcNow.AddSeconds(offset);
+			return state;
 		}
 	}
 }

@@ -7,6 +7,7 @@ namespace Gamespy
 	{
 		public int NextProfileId { get; set; } = 1;
 		public int NextRecordId { get; set; } = 1;
+		public double ClockOffsetSeconds { get; set; }
 		public List<ServerAccount> Accounts { get; set; } = new List<ServerAccount>();
 		public Dictionary<string, int> Tickets { get; set; } = new Dictionary<string, int>();
 		public Dictionary<string, List<Dictionary<string, string>>> Tables { get; set; } = new Dictionary<string, List<Dictionary<string, string>>>();

@@ -2,5 +2,4 @@
 public class GWSubscriptionRecommendation_Unity
 {
 	public string m_storeSkuCode;
-	public string m_displayUrl;
 }

@@ -7,9 +7,5 @@ namespace UnityEngine
 		public int boneIndex1;
 		public int boneIndex2;
 		public int boneIndex3;
-		public float weight0;
-		public float weight1;
-		public float weight2;
-		public float weight3;
 	}
 }

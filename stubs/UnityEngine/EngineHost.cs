@@ -49,6 +49,7 @@ namespace UnityEngine
 			}
 			RunStarts();
 			Broadcast("LateUpdate", null, false, true);
+			RunStarts();
 			endPhase = true;
 			RunCoroutines();
 			endPhase = false;
@@ -156,6 +157,7 @@ namespace UnityEngine
 			Resources.Clear();
 			PlayerPrefs.Clear();
 			Time.Reset();
+			Input.Reset();
 			frame = 0;
 			building = 0;
 			inFrame = false;
@@ -267,7 +269,7 @@ namespace UnityEngine
 
 		internal static bool Call(MonoBehaviour mb, string method, object arg, bool hasArg)
 		{
-			MethodInfo m = FindMethod(mb.GetType(), method, hasArg);
+			MethodInfo m = FindMethod(mb.GetType(), method, hasArg, arg);
 			if (m == null)
 				return false;
 			try
@@ -288,7 +290,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static MethodInfo FindMethod(Type type, string name, bool hasArg)
+		internal static MethodInfo FindMethod(Type type, string name, bool hasArg, object arg = null)
 		{
 			Dictionary<string, MethodInfo[]> byName;
 			if (!methods.TryGetValue(type, out byName))
@@ -311,7 +313,7 @@ namespace UnityEngine
 			foreach (MethodInfo m in found)
 			{
 				int count = m.GetParameters().Length;
-				if (count == (hasArg ? 1 : 0))
+				if (count == (hasArg ? 1 : 0) && (arg == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
 					return m;
 				if (hasArg && fallback == null)
 					fallback = m;

@@ -28,6 +28,12 @@ namespace UnityEngine
 			_keysUp[key] = EngineHost.frame;
 		}
 
+		internal static void Reset()
+		{
+			_keysUp.Clear();
+			_touchesFrame = -1;
+		}
+
 		// Host side: these fingers are on the screen in the next frame that runs (or in the running one).
 		public static void SetTouches(params Touch[] touches)
 		{

@@ -19,14 +19,5 @@ namespace UnityEngine
 			_names.Add(layerName);
 			return _names.Count - 1;
 		}
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask;
-			mask.value = intVal;
-			return mask;
-		}
 	}
 }

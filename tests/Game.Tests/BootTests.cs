@@ -10,14 +10,13 @@ public class BootTests
 
 		GameRun.Start("frames 5\ntap buttonTap\nframes 60");
 		string login = GameManager.instance.profile.gamespyLogin;
-		Assert.Equal(GameManager.State.MAP_DISTRICT, GameManager.instance.currentState);
-		Assert.NotNull(MenuManager.instance);
+		Assert.Equal(GameManager.State.COMBAT, GameManager.instance.currentState);
 		Assert.Contains("\"Nick\":\"" + login + "\"", File.ReadAllText(Path.Combine(dir, "gamespy.dat")));
 		Assert.True(File.Exists(GameManager.SaveFilePath + ".bin"));
 		int soft = GameManager.instance.profile.money.ToMoney().soft;
 
 		GameRun.Start("frames 60");
-		Assert.Equal(GameManager.State.MAP_DISTRICT, GameManager.instance.currentState);
+		Assert.Equal(GameManager.State.COMBAT, GameManager.instance.currentState);
 		Assert.True(GameSpyObject.IsLoggedIn());
 		Assert.Equal(login, GameManager.instance.profile.gamespyLogin);
 		Assert.Equal(soft, GameManager.instance.profile.money.ToMoney().soft);

@@ -24,6 +24,7 @@ public static class GameRun
 	{
 		EngineHost.Reset();
 		typeof(GameSpyObject).GetField("_gameSpy", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		WindowManager.uiEnabled = true;
 		Scenes.Boot();
 		Play(script);
 	}

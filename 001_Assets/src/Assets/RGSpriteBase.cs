@@ -1,5 +1,7 @@
 using UnityEngine;
 
+[RequireComponent(typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
 public class RGSpriteBase : MonoBehaviour
 {
 	public float width;

@@ -208,6 +208,7 @@ public class PopupLogin
                         Helpers.LogToConsoleAndFileAsDev("user couldn't be created, error: " + createRequest.failureCode);
                         Helpers.LogToConsoleAndFileAsDev("details: " + createRequest.failureDetails);
                         String code = createRequest.failureCode;
+                        _creatingInProgress = false;
                         if (code == "UniqueNicknameAlreadyInUse" || code == "NicknameAlreadyExistsForUser" || code == "UserFoundForEmailButNotSamePassword")
                             registerUserInGameSpy(generateLoginAndPassword());
                         else
@@ -218,7 +219,6 @@ public class PopupLogin
                         }
                         
                       
-                        _creatingInProgress = false;
                         
                 }
                 else if (createRequest.status == Request.RequestStatus.Success)

@@ -114,7 +114,7 @@ public class MatchmakingManager {
 
         string queryRequest = "is_banned= 'false' and leader_level>0 and leader_id!='' " +
                               "and is_banned='false' and player_name!='" + GameManager.instance.multiplayerConsts.GUEST_NAME + 
-                              "' and leader_id like '%Tier%' and recordid != " + GameSpyObject.Instance.PVPDataManager.OwnRecord.user.gamespyId;
+                              "' and leader_id like '%Tier%' and ownerid != " + GameSpyObject.Instance.PVPDataManager.OwnRecord.user.gamespyId;
 
         QueryScoresAroundRequest qsar = new QueryScoresAroundRequest(GameSpyObject.GameSpy,
                                                     "player_data_and",

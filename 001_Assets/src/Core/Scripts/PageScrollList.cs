@@ -112,7 +112,6 @@ public class PageScrollList : MonoBehaviour
 			Destroy(item.gameObject);
 		}
 		_items.Clear();
-		_totalCount = 0;
 	}
 
 	public void ResetDefaults()

@@ -151,6 +151,9 @@ public class GameManager : MonoBehaviour
     public void OnDestroy()
     {
         _playHavenHelper.Destroy();
+        SponsorPay.RewardsReceived -= OnSponsorPayRewardsReceived;
+        VideoAds.VideoAdsAwarded -= HandleVideoAdsAward;
+        Gifting.RewardsReceived -= HandleGiftingCode;
     }
 
     public void SetCurrentMap(CardMap map)

@@ -30,7 +30,7 @@ public class GangFilter
     {
         list.Sort( delegate( SelectableCard a, SelectableCard b )
         {
-            return Cmp( a, b );
+            return a.card == b.card ? 0 : Cmp( a, b );
         }
         );
     }

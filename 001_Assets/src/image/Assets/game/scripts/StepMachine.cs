@@ -22,6 +22,7 @@ public abstract class StepMachine : MonoBehaviour
 
 	protected virtual void Awake()
 	{
+		DontDestroyOnLoad(gameObject);
 		table = GameManager.instance.config.FindTable(GetTableName(), GetPage());
 		if (_currentStep == null)
 		{

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class GangJobsTests
+{
+	[Fact]
+	public void BrowseSortAndOpenAGangsterToMarkAFavourite()
+	{
+		string[] ids = Player("Gangster02@3", "Gangster07");
+		PlayerProfile profile = GameManager.instance.profile;
+		GameRun.Play("tap buttonTabAll/button\nframes 5");
+		Assert.Equal(profile.gangstersInventory.limit, GameObject.Find("PopupGangsters/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
+		Assert.Equal(profile.gangstersInventory.Count, Listed("scrollListAll").Length);
+		Assert.True(Sorted(g => g.level));
+		GameRun.Play("tap buttonFilterAll\nframes 5");
+		Assert.Equal("Damage", Window<PopupGangsters>().textFilterAll.Text);
+		Assert.True(Sorted(g => g.damage));
+
+		CardGangster card = profile.gangstersInventory[ids[1]];
+		Assert.Equal(CardGangster.ATTRIBUTE.NEW, card.attribute);
+		Card("scrollListAll", ids[1]);
+		Assert.Equal("[#7F8A90]Skill [#FFFFFF]Shield", Window<PopupGangsterInfoBig>().textSkill.Text);
+		Assert.Equal(CardGangster.ATTRIBUTE.NONE, card.attribute);
+		GameRun.Play("tap buttonFav\nframes 5");
+		Assert.Equal(CardGangster.ATTRIBUTE.FAV, card.attribute);
+
+		GameRun.Start("frames 60");
+		Assert.Equal(CardGangster.ATTRIBUTE.FAV, GameManager.instance.profile.gangstersInventory[ids[1]].attribute);
+		Assert.Equal(CardGangster.ATTRIBUTE.NEW, GameManager.instance.profile.gangstersInventory[ids[0]].attribute);
+	}
+
+	[Fact]
+	public void SetTheDeckWithinItsCostSwapTheLeaderAndClearTheCrew()
+	{
+		string[] ids = Player("Gangster02", "Gangster07", "Gangster08", "Gangster07");
+		PlayerProfile profile = GameManager.instance.profile;
+		GameRun.Play("tap buttonClearHand\nframes 5");
+		Slot(0, ids[0]);
+		Slot(1, ids[1]);
+		Slot(2, ids[2]);
+		Assert.Equal(CardGangster.ATTRIBUTE.NONE, profile.gangstersInventory[ids[1]].attribute);
+		Slot(3, ids[3]);
+		Assert.Equal(new string[] { ids[0], ids[1], ids[2], null }, Deck(profile));
+		Assert.Equal("Your deck cost cannot be more than " + profile.deckCost + ".", Window<PopupSimple>().textMessage.Text);
+		GameRun.Play("tap PopupSimple/button\nframes 5");
+
+		Slot(0, ids[1]);
+		Assert.Equal(new string[] { ids[1], ids[0], ids[2], null }, Deck(profile));
+		GameRun.Play("tap buttonClearHand\nframes 5");
+		Assert.Equal(new string[] { ids[1], null, null, null }, Deck(profile));
+
+		GameRun.Start("frames 60");
+		Assert.Equal(new string[] { ids[1], null, null, null }, Deck(GameManager.instance.profile));
+	}
+
+	[Fact]
+	public void TrainAGangsterByFeedingItCards()
+	{
+		string[] ids = Player("Gangster04", "Gangster04", "Gangster04", "Gangster04", "Gangster04", "Gangster04");
+		PlayerProfile profile = GameManager.instance.profile;
+		int soft = profile.money.ToMoney().soft;
+		int count = profile.gangstersInventory.Count;
+		GameRun.Play("tap buttonTabTrain/button\nframes 5");
+		Card("scrollListAll", ids[0]);
+		for (int i = 1; i < ids.Length; i++)
+			Card("scrollList", ids[i]);
+		Assert.EndsWith(" 100", Window<PopupGangsters>().buttonAction.content.GetComponent<SpriteText>().Text);
+		GameRun.Play("tap buttonAction\nframes 200");
+
+		// 5 feeders of its colour and skill: 5 x 20 XP x 1.5 = 40 + 80 + 30 XP, skill chance 5 x 20%, price 20s x level 1 x 5
+		CardGangster trained = profile.gangstersInventory[ids[0]];
+		Assert.Equal(3, trained.level);
+		Assert.Equal(30f, trained.xp);
+		Assert.Equal(2, trained.abilityLevel);
+		Assert.Equal(soft - 100, profile.money.ToMoney().soft);
+		Assert.Equal(count - 5, profile.gangstersInventory.Count);
+		Assert.NotNull(Window<PopupGangsterInfo>());
+	}
+
+	[Fact]
+	public void EvolveAGangsterAtItsTopLevelWithItsMaterials()
+	{
+		string[] ids = Player("Gangster01@5", "EvoMaterial01", "EvoMaterial01");
+		PlayerProfile profile = GameManager.instance.profile;
+		Slot(0, ids[0]);
+		int soft = profile.money.ToMoney().soft;
+		List<CardGangster> before = new List<CardGangster>(profile.gangstersInventory);
+		GameRun.Play("tap buttonTabEvolve/button\nframes 5");
+		Card("scrollListAll", ids[0]);
+		Assert.Equal(new string[] { ids[1], ids[2] }, Listed("scrollList"));
+		GameRun.Play("tap buttonAction\nframes 200");
+
+		CardGangster evolved = profile.gangsterDeck.GetLeader();
+		Assert.Equal("Gangster05", evolved.data.id);
+		Assert.DoesNotContain(evolved, before);
+		Assert.Null(profile.gangstersInventory[ids[0]]);
+		Assert.Null(profile.gangstersInventory[ids[1]]);
+		Assert.Null(profile.gangstersInventory[ids[2]]);
+		Assert.Equal(before.Count - 2, profile.gangstersInventory.Count);
+		Assert.Equal(soft - 500, profile.money.ToMoney().soft);
+		Assert.Equal("Big Tony", Window<PopupGangsterInfoBig>().textName.Text);
+		GameRun.Play("tap buttonFav\nframes 5");
+		Assert.Equal(CardGangster.ATTRIBUTE.FAV, evolved.attribute);
+	}
+
+	[Fact]
+	public void TrainingBeyondThePurseEvolvingBelowTheTopLevelAndSellingTheLeaderAreRefused()
+	{
+		string[] ids = Player("Gangster07@19", "Gangster02", "Gangster03", "Gangster01", "EvoMaterial01", "EvoMaterial01");
+		PlayerProfile profile = GameManager.instance.profile;
+		int soft = profile.money.ToMoney().soft;
+		int count = profile.gangstersInventory.Count;
+		GameRun.Play("tap buttonTabTrain/button\nframes 5");
+		Card("scrollListAll", ids[0]);
+		Card("scrollList", ids[1]);
+		Card("scrollList", ids[2]);
+		GameRun.Play("tap buttonAction\nframes 5");
+		Assert.NotNull(Window<PopupNotEnoughCash>());
+		Assert.Equal(19, profile.gangstersInventory[ids[0]].level);
+		GameRun.Play("tap PopupNotEnoughCash/buttonCancel\nframes 5");
+
+		GameRun.Play("tap buttonTabEvolve/button\nframes 5");
+		Card("scrollListAll", ids[3]);
+		GameRun.Play("tap buttonAction\nframes 5");
+		Assert.Equal("Cannot evolve", Window<PopupSimple>().textTitle.Text);
+		GameRun.Play("tap PopupSimple/button\nframes 5");
+
+		GameRun.Play("tap buttonTabSell/button\nframes 5");
+		Card("scrollList", profile.gangsterDeck.GetLeader().id);
+		GameRun.Play("tap buttonAction\nframes 5");
+		Assert.NotNull(Window<PopupGangsters>());
+		Assert.Equal(soft, profile.money.ToMoney().soft);
+		Assert.Equal(count, profile.gangstersInventory.Count);
+	}
+
+	[Fact]
+	public void SellGangstersForSoftMoney()
+	{
+		string[] ids = Player("Gangster07@3", "Gangster02");
+		PlayerProfile profile = GameManager.instance.profile;
+		int soft = profile.money.ToMoney().soft;
+		GameRun.Play("tap buttonTabSell/button\nframes 5");
+		Card("scrollList", ids[0]);
+		Card("scrollList", ids[1]);
+		GameRun.Play("tap buttonAction\nframes 5\ntap PopupSimple/buttonLeft\nframes 5");
+
+		Assert.Null(profile.gangstersInventory[ids[0]]);
+		Assert.Null(profile.gangstersInventory[ids[1]]);
+		Assert.Equal(soft + 240 + 50, profile.money.ToMoney().soft); // 200s x (1 + 2 levels x 10%), 50s
+	}
+
+	[Fact]
+	public void BuyGangSlotsForHardMoneyThenGoToTheMiniBank()
+	{
+		Player();
+		PlayerProfile profile = GameManager.instance.profile;
+		int limit = profile.gangstersInventory.limit;
+		int hard = profile.money.ToMoney().hard;
+		GameRun.Play("tap buttonTabAll/button\nframes 5\ntap buttonAddMoreSlots\nframes 5\ntap PopupSimple/button\nframes 90");
+		Assert.Equal(limit + 5, profile.gangstersInventory.limit);
+		Assert.Equal(hard - 20, profile.money.ToMoney().hard);
+		Assert.Equal(limit + 5, GameObject.Find("PopupGangsters/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
+
+		GameRun.Play("tap buttonAddMoreSlots\nframes 5\ntap PopupSimple/button\nframes 5");
+		Assert.Equal(limit + 5, profile.gangstersInventory.limit);
+		Assert.NotNull(Window<PopupBankMini>());
+	}
+
+	// A returning player past the tutorial, given gangsters ("id@level") as the game's rewards give them; the game opens the
+	// gang screen. Returns the given cards' ids.
+	static string[] Player(params string[] gangsters)
+	{
+		GameRun.NewPlayer();
+		GameRun.Start("frames 5\ntap buttonTap\nframes 60");
+		PlayerProfile profile = GameManager.instance.profile;
+		profile.Tutorialstep = string.Empty;
+		profile.TutorialEvolveMaterial = "EvoMaterial01 ";
+		string[] ids = new string[gangsters.Length];
+		for (int i = 0; i < gangsters.Length; i++)
+		{
+			string[] card = gangsters[i].Split('@');
+			ids[i] = profile.AddGangster((DataGangster)GameManager.instance.database[card[0]], card.Length > 1 ? int.Parse(card[1]) : 1, 0).id;
+		}
+		GameManager.instance.SaveProgress();
+		GameRun.Start("frames 60");
+		Assert.NotNull(Window<PopupGangsters>());
+		return ids;
+	}
+
+	static bool Sorted(Func<CardGangster, float> stat)
+	{
+		string[] ids = Listed("scrollListAll");
+		for (int i = 1; i < ids.Length; i++)
+		{
+			if (stat(GameManager.instance.profile.gangstersInventory[ids[i - 1]]) < stat(GameManager.instance.profile.gangstersInventory[ids[i]]))
+				return false;
+		}
+		return true;
+	}
+
+	static void Slot(int slot, string id)
+	{
+		GameRun.Play("tap scrollListDeck/mover/CardGangsterView" + slot + "/buttonSelection/button\nframes 5");
+		Card("scrollListAll", id);
+	}
+
+	static string[] Deck(PlayerProfile profile)
+	{
+		string[] ids = new string[GangsterDeck.PLAYER_DECK_SIZE];
+		for (int i = 0; i < ids.Length; i++)
+			ids[i] = profile.gangsterDeck[i] == null ? null : profile.gangsterDeck[i].id;
+		return ids;
+	}
+
+	static T Window<T>() where T : Component
+	{
+		return WindowManager.instance.GetCurWindow().GetComponent<T>();
+	}
+
+	static string[] Listed(string list)
+	{
+		List<string> ids = new List<string>();
+		foreach (CardGangsterView view in GameObject.Find("PopupGangsters/" + list).GetComponentsInChildren<CardGangsterView>())
+		{
+			if (view.card != null)
+				ids.Add(view.card.id);
+		}
+		return ids.ToArray();
+	}
+
+	static void Card(string list, string id)
+	{
+		foreach (CardGangsterView view in GameObject.Find("PopupGangsters/" + list).GetComponentsInChildren<CardGangsterView>())
+		{
+			if (view.card != null && view.card.id == id)
+				UIManager.Tap(view.buttonSelection.button);
+		}
+		GameRun.Play("frames 20");
+	}
+}
