@@ -28,6 +28,8 @@ public static class Program
 				EngineHost.Frame();
 			return;
 		}
+		if (words.Length == 0)
+			return;
 		IUIObject control = words.Length > 1 ? Control(words[1]) : null;
 		UITextField field = control as UITextField;
 		if (words[0] == "tap" && control != null)

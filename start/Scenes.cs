@@ -72,6 +72,7 @@ public static class Scenes
 		gameSpy.AddComponent<GameSpyObject>();
 		EngineHost.RegisterPrefab("GameSpyObj", gameSpy);
 		Prefab<SlicedButtonView>("ButtonChangeName");
+		EngineHost.RegisterPrefab("android/ButtonGifting", ((SlicedButtonView)Resources.Load("Prefabs/ButtonGifting/SlicedButtonView", typeof(SlicedButtonView))).gameObject);
 		Prefab<CardGangsterViewBig>("CardGangsterBigView");
 		MultiPrefabsController bankRow = Blank<MultiPrefabsController>();
 		bankRow.prefabs = new GameObject[] { Prefab<CurrencyStoreFrontItem>("StoreCurrency").gameObject };
@@ -167,6 +168,8 @@ public static class Scenes
 		gui.fade.gameObject.AddComponent<UIButton>();
 		gui.selectionAnimation = (AnimationClip)Resources.Load("Animations/TutorialBlinking", typeof(AnimationClip));
 		EngineHost.RegisterPrefab("Tutorial", tutorial);
+		foreach (string icon in new string[] { "Clans/WinChecker", "Tutorial/2dmapIconMoreSCLocked", "Tutorial/TutorialFight1", "Tutorial/TutorialFight3" })
+			EngineHost.RegisterAsset("Icons/" + icon, new Texture2D(64, 64, TextureFormat.RGBA32, false));
 		foreach (string tabs in new string[] { "PopupGangsters", "PopupHire", "PopupMore", "PopupFriends", "PopupLeaderboards" })
 			foreach (TabButtonView tab in ((GameObject)Resources.Load("UIPrefabs/" + tabs, typeof(GameObject))).GetComponentsInChildren<TabButtonView>())
 				tab.notificator.imageBack.width = Notificator.IMAGE_VALUE_BACK_MIN_WIDTH;

@@ -18,6 +18,7 @@ namespace UnityEngine
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		internal static int frame;
 		internal static bool endPhase;
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -84,6 +85,11 @@ namespace UnityEngine
 			prefabs[path] = prefab;
 		}
 
+		public static void RegisterAsset(string path, Object asset)
+		{
+			assets[path] = asset;
+		}
+
 		internal static void MakeAsset(GameObject go)
 		{
 			if (go.transform.parentT != null)
@@ -136,8 +142,11 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in objects)
-				MarkDestroyed(go);
+			foreach (GameObject go in objects.ToArray())
+			{
+				if (go.transform.parentT == null)
+					DestroyNow(go);
+			}
 			foreach (GameObject go in prefabs.Values)
 			{
 				List<GameObject> tree = new List<GameObject>();

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources (Unity engine): a text file under a Resources folder of the project (or one the host added)
-// as a TextAsset, else a prefab the host registered, else a blank placeholder of the asked type; a placeholder prefab is named
+// as a TextAsset, else an asset or a prefab the host registered, else a blank placeholder of the asked type; a placeholder prefab is named
 // after the path's last part and carries the MonoBehaviour class of that name, if any, with blank placeholders in its serialised fields
 // (a field of a type the class requires on its GameObject points at that component).
 using System;
@@ -31,6 +31,9 @@ namespace UnityEngine
 			TextAsset text = LoadFile(path);
 			if (text != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				return text;
+			Object registered;
+			if (EngineHost.assets.TryGetValue(path, out registered) && systemTypeInstance.IsInstanceOfType(registered))
+				return registered;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			bool component = typeof(Component).IsAssignableFrom(systemTypeInstance);
 			if (component || systemTypeInstance.IsAssignableFrom(typeof(GameObject)))

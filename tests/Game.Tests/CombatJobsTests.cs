@@ -6,8 +6,7 @@ public class CombatJobsTests
 	[Fact]
 	public void WinADistrictFightByAutoCombatGetTheRewardsAndGoBackToTheMap()
 	{
-		PlayerProfile profile = Player(10, "Gangster02", "Gangster03", "Gangster04");
-		profile.houseProgression["House0101"].SetStatus(CardHouse.STATUS.DONE);
+		PlayerProfile profile = Player(10, 1, "Gangster02", "Gangster03", "Gangster04");
 		Fight("Geometry0102");
 		int energy = profile.energy.value;
 		int soft = profile.money.ToMoney().soft;
@@ -28,7 +27,7 @@ public class CombatJobsTests
 	[Fact]
 	public void OrderCoverEndTheTurnSufferTheEnemyTurnThenForfeit()
 	{
-		PlayerProfile profile = Player(1);
+		PlayerProfile profile = Player(1, 0);
 		Fight("Geometry0101");
 		int soft = profile.money.ToMoney().soft;
 		GameRun.Play("tap PopupPrecombat/buttonFight\nframes 200");
@@ -50,6 +49,18 @@ public class CombatJobsTests
 		Assert.Equal(CardHouse.STATUS.UNLOCKED, profile.houseProgression["House0101"].status);
 	}
 
+	[Fact]
+	public void ScratchLose()
+	{
+		var w = new System.IO.StreamWriter("/tmp/j11b/lose.log"); w.AutoFlush = true; System.Console.SetOut(w);
+		PlayerProfile profile = Player(1, 2);
+		Fight("Geometry0103");
+		System.Console.WriteLine("HARD " + profile.money.ToMoney().hard);
+		GameRun.Play("tap PopupPrecombat/buttonFight\nframes 200\ntap autoFightButton\nframes 2\ntap PopupSimple/button\nframes 2400");
+		System.Console.WriteLine("STATE " + GameManager.instance.currentState);
+		foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour))) if (o.name.StartsWith("Popup")) System.Console.WriteLine("OBJ " + o.name+" "+o.GetType()+" "+((MonoBehaviour)o).gameObject.active);
+	}
+
 	static Gangster Fighter(int side)
 	{
 		foreach (Gangster g in Object.FindObjectsOfType(typeof(Gangster)))
@@ -60,7 +71,7 @@ public class CombatJobsTests
 		return null;
 	}
 
-	static PlayerProfile Player(int level, params string[] gangsters)
+	static PlayerProfile Player(int level, int captured, params string[] gangsters)
 	{
 		GameRun.NewPlayer();
 		GameRun.Start("frames 5\ntap buttonTap\nframes 60");
@@ -70,6 +81,8 @@ public class CombatJobsTests
 		profile.gangsterDeck.RemoveCrewItems();
 		for (int i = 0; i < gangsters.Length; i++)
 			profile.gangsterDeck[i + 1] = profile.AddGangster((DataGangster)GameManager.instance.database[gangsters[i]], level, 0);
+		for (int i = 1; i <= captured; i++)
+			profile.houseProgression["House010" + i].SetStatus(CardHouse.STATUS.DONE);
 		GameManager.instance.SaveProgress();
 		GameRun.Start("frames 60\ntap buttonBack\nframes 30");
 		return GameManager.instance.profile;

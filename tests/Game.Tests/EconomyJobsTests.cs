@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using com.zenmetor.plugins.ainapppurchase.unity;
 using UnityEngine;
 using Xunit;
@@ -169,22 +168,17 @@ public class EconomyJobsTests
 	public void FreeCurrencyFromOfferWallsVideoAdsAndTapjoyIsCreditedSavedAndShown()
 	{
 		StringWriter log = Player("");
-		Delegate handlers = (Delegate)typeof(SponsorPay).GetField("RewardsReceived", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		foreach (Delegate handler in handlers.GetInvocationList())
-		{
-			if ((GameManager)handler.Target == null)
-				((GameManager)handler.Target).OnDestroy();
-		}
 		Reward reward = new Reward(5, "hc");
 		SponsorPay.RaiseRewardsReceived(new RewardsReceivedEventArgs(true, new IReward[] { reward }));
 		Assert.Equal(new[] { 25, 1 }, new[] { Cash.hard, reward.Confirmed ? 1 : 0 });
 		Assert.Equal("You earned 5 gold.", Shown());
 		VideoAds.RaiseVideoAdsAwarded(new VideoAdsAwardEventArgs(new VideoAdsReward[] { new VideoAdsReward("adcolony", "gold", 3) }));
+		Gifting.RaiseRewardsReceived(new RewardsReceivedEventArgs(true, new IReward[] { new Reward(4, "hc") }));
 		GameManager.instance.SendMessage("onTapjoyPointsReceived", "2");
 		GameRun.Play("frames 2");
-		Assert.Equal(30, Cash.hard);
+		Assert.Equal(34, Cash.hard);
 		Assert.Equal("You earned 2 gold.", Shown());
-		Assert.Equal(30, (int)Saved()["CurrentHardCurrency"]);
+		Assert.Equal(34, (int)Saved()["CurrentHardCurrency"]);
 		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.tapjoy");
 		Assert.Contains("HC_EARNED [Source, VideoAd, Amount, 3", log.ToString());
 		Assert.Contains("resolution buy for 1 x com.zenmetor.tapjoy", log.ToString());

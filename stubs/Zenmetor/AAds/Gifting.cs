@@ -1,4 +1,4 @@
-// Stand-in for Zenmetor.Plugins.AAds.Gifting (the maker's gifting plug-in): not supported on this device, so no
+// Stand-in for Zenmetor.Plugins.AAds.Gifting (the maker's gifting plug-in): no gifting code is entered here, so no
 // gift comes unless a test raises one (RaiseRewardsReceived).
 using System;
 
@@ -10,7 +10,7 @@ namespace Zenmetor.Plugins.AAds
 
 		public static bool Supported
 		{
-			get { return false; }
+			get { return true; }
 		}
 
 		public static void RaiseRewardsReceived(RewardsReceivedEventArgs e)

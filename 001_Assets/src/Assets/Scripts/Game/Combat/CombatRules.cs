@@ -164,7 +164,7 @@ public class CombatRules : MonoBehaviour
 		{
 			GameManager.instance.SetCurrentMap("MapGlobal");
 		}
-		if (GameManager.instance.GetPreviousState() == GameManager.State.NONE || GameManager.instance.GetPreviousState() == GameManager.State.COMBAT)
+		if (GameManager.instance.GetPreviousState() == GameManager.State.NONE || GameManager.instance.GetPreviousState() == GameManager.State.INTRO || GameManager.instance.GetPreviousState() == GameManager.State.COMBAT)
 		{
 			GameManager.instance.GoToState(GameManager.State.MAP_DISTRICT);
 			return;
