@@ -78,6 +78,17 @@ public static class Scenes
 		bankRow.prefabs = new GameObject[] { Prefab<CurrencyStoreFrontItem>("StoreCurrency").gameObject };
 		Window<PopupBank>().scrollList._itemPrefab = bankRow.gameObject;
 		Window<PopupHire>().scrollListPacks._itemPrefab = Blank<CardPackView>().gameObject;
+		HirePackContent hireContent = Window<PopupHire>().hirePackContentPrefab;
+		hireContent.nCardsScrollCycles = 0;
+		hireContent.animHirePackContentSpeed = 1f;
+		Window<PopupHire>().textRarity.gameObject.AddComponent<Animation>();
+		Animation hireAnim = hireContent.gameObject.AddComponent<Animation>();
+		hireAnim.clip = hireAnim.GetClip("AnimHirePackContent");
+		hireAnim.clip.AddEvent(new AnimationEvent { functionName = "StartCardsScrollAnim", time = 0.1f });
+		hireContent.pvtCards.AddComponent<AnimEventCatcher>();
+		hireAnim = hireContent.pvtCards.AddComponent<Animation>();
+		hireAnim.clip = hireAnim.GetClip("AnimHirePackContentCards");
+		hireAnim.clip.AddEvent(new AnimationEvent { functionName = "Event1", time = 0.1f });
 		PopupGangsters gangsters = Window<PopupGangsters>();
 		foreach (PageScrollList list in new PageScrollList[] { gangsters.scrollList, gangsters.scrollListDeck })
 			list._itemPrefab = Blank<CardGangsterView>().gameObject;
@@ -93,10 +104,21 @@ public static class Scenes
 		gangsterInfo.barXP.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam() };
 		gangsters.barXP.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam(), new SlicedProgressBar.BarParam() };
 		gangsters.training.gameObject.AddComponent<AnimatedXPBar>().bar = gangsters.barXP;
+		Window<PopupPostCombat>().barXP.bar.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam(), new SlicedProgressBar.BarParam() };
+		Window<PopupPostCombat>().scrollListDrops._itemPrefab = Blank<CardGangsterView>().gameObject;
+		Window<PopupComplete>().imageClanIcon.gameObject.AddComponent<Animation>();
+		Window<PopupMapProgression>().barProgress.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam() };
+		Window<PopupSpecialEvoMap>().scrollList._itemPrefab = Blank<CardGangsterViewLite>().gameObject;
+		SpecialMapButtonView special = Blank<MenuButtonsController>().buttonSpecialMapPrefab;
+		special.transform.parent = null;
+		special.textLabel.transform.parent = Part<Transform>("Time", special.transform);
+		Window<PopupRankUp>().textRankReward.gameObject.AddComponent<Animation>();
+		Window<PopupRankUp>().textNextRankReward.gameObject.AddComponent<Animation>();
 		gangsters.buttonAction.content.AddComponent<SpriteText>();
 		CardGangsterView card = Blank<CardGangsterView>();
 		card.anim = card.gameObject.AddComponent<Animation>();
 		card.anim.GetClip("AnimCardFullTurn").AddEvent(new AnimationEvent { functionName = "RotateAnimFinished", time = 1f });
+		card.anim.GetClip("AnimCardOpen").AddEvent(new AnimationEvent { functionName = "RotateAnimFinished", time = 1f });
 		card.textInfo.gameObject.AddComponent<Animation>();
 		EngineHost.RegisterPrefab("UIPrefabs/CardGangsterView", card.gameObject);
 		AnimEventCatcher cardShine = Blank<AnimEventCatcher>();
@@ -224,6 +246,43 @@ public static class Scenes
 			if (buildings.GetValue("Map") == map)
 				Add(buildings.GetValue("Geometry"), root.transform);
 		}
+		if (map == "MapGlobal")
+			GlobalMap(config, root);
+	}
+
+	static void GlobalMap(TablesGroup config, GameObject root)
+	{
+		Add("LimiterTopLeft", root.transform).transform.position = new Vector3(-20f, 20f, 10f);
+		Add("LimiterBottomRight", root.transform).transform.position = new Vector3(20f, -20f, 10f);
+		GlobalMapController controller = root.AddComponent<GlobalMapController>();
+		controller.cam = Add("GlobalMapCamera", root.transform).AddComponent<Camera>();
+		controller.cam.orthographic = true;
+		controller.cam.tag = "MainCamera";
+		controller.districtStatusPrefab = Blank<DistrictStatus>();
+		controller.districtStatusPrefab.content.gameObject.AddComponent<Animation>();
+		GameObject fog = Add("FOW", root.transform);
+		fog.AddComponent<MeshRenderer>();
+		controller.fow = fog.AddComponent<FOW>();
+		controller.fow.logMaskSize = new Vector2(64f, 32f);
+		controller.fow.texSpot = new Texture2D(8, 8, TextureFormat.ARGB32, false);
+		controller.fow.image = fog.AddComponent<RGSpriteBase>();
+		controller.fow.image.width = 1024f;
+		controller.fow.image.height = 512f;
+		Transform meshes = Add("GlobalMap", root.transform).transform;
+		for (int page = 0; page < 2; page++)
+		{
+			Table maps = config.FindTable("Maps.xls", page);
+			maps.FindRow(0);
+			while (maps.NextRow())
+			{
+				if (maps.GetValue("MeshInGlobalMap").Length == 0)
+					continue;
+				GameObject district = Add(maps.GetValue("MeshInGlobalMap"), meshes);
+				district.transform.localPosition = new Vector3(meshes.childCount * 3f, 0f, 10f);
+				district.AddComponent<MeshRenderer>();
+				district.AddComponent<BoxCollider>();
+			}
+		}
 	}
 
 	static void CombatPrefabs(TablesGroup config)
@@ -275,6 +334,7 @@ public static class Scenes
 		}
 		gui.bar.pvtAbilities = new GameObject[] { Part<Transform>("Abilities0", gui.bar.transform).gameObject, Part<Transform>("Abilities1", gui.bar.transform).gameObject };
 		gui.bar.textCardsDrop.gameObject.AddComponent<Animation>();
+		Part<Transform>("GangstersText", Part<Transform>("Loot", Part<Transform>("TopPanel", gui.transform)));
 		gui.bar.buttonNextTurn.gameObject.AddComponent<MultiPlacer>().positions = new Vector3[1];
 
 		GameObject spawnerPrefab = new GameObject("CombatSpawner");

@@ -166,6 +166,7 @@ namespace UnityEngine
 			Resources.Clear();
 			PlayerPrefs.Clear();
 			Time.Reset();
+			Random.seed = 0;
 			Input.Reset();
 			frame = 0;
 			building = 0;

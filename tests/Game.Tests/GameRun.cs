@@ -24,6 +24,8 @@ public static class GameRun
 	{
 		EngineHost.Reset();
 		typeof(GameSpyObject).GetField("_gameSpy", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		foreach (string field in new string[] { "started", "completed", "_page" })
+			typeof(Tutorial).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, field == "_page" ? (object)0 : false);
 		WindowManager.uiEnabled = true;
 		Scenes.Boot();
 		Play(script);

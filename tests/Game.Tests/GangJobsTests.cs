@@ -8,7 +8,7 @@ public class GangJobsTests
 	[Fact]
 	public void BrowseSortAndOpenAGangsterToMarkAFavourite()
 	{
-		string[] ids = Player("Gangster02@3", "Gangster07");
+		string[] ids = Player("TierGangster02@3", "TierGangster07");
 		PlayerProfile profile = GameManager.instance.profile;
 		GameRun.Play("tap buttonTabAll/button\nframes 5");
 		Assert.Equal(profile.gangstersInventory.limit, GameObject.Find("PopupGangsters/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
@@ -34,7 +34,7 @@ public class GangJobsTests
 	[Fact]
 	public void SetTheDeckWithinItsCostSwapTheLeaderAndClearTheCrew()
 	{
-		string[] ids = Player("Gangster02", "Gangster07", "Gangster08", "Gangster07");
+		string[] ids = Player("TierGangster02", "TierGangster07", "TierGangster08", "TierGangster07");
 		PlayerProfile profile = GameManager.instance.profile;
 		GameRun.Play("tap buttonClearHand\nframes 5");
 		Slot(0, ids[0]);
@@ -58,7 +58,7 @@ public class GangJobsTests
 	[Fact]
 	public void TrainAGangsterByFeedingItCards()
 	{
-		string[] ids = Player("Gangster04", "Gangster04", "Gangster04", "Gangster04", "Gangster04", "Gangster04");
+		string[] ids = Player("TierGangster04", "TierGangster04", "TierGangster04", "TierGangster04", "TierGangster04", "TierGangster04");
 		PlayerProfile profile = GameManager.instance.profile;
 		int soft = profile.money.ToMoney().soft;
 		int count = profile.gangstersInventory.Count;
@@ -82,7 +82,7 @@ public class GangJobsTests
 	[Fact]
 	public void EvolveAGangsterAtItsTopLevelWithItsMaterials()
 	{
-		string[] ids = Player("Gangster01@5", "EvoMaterial01", "EvoMaterial01");
+		string[] ids = Player("TierGangster01@5", "EvoMaterial01", "EvoMaterial01");
 		PlayerProfile profile = GameManager.instance.profile;
 		Slot(0, ids[0]);
 		int soft = profile.money.ToMoney().soft;
@@ -93,7 +93,7 @@ public class GangJobsTests
 		GameRun.Play("tap buttonAction\nframes 200");
 
 		CardGangster evolved = profile.gangsterDeck.GetLeader();
-		Assert.Equal("Gangster05", evolved.data.id);
+		Assert.Equal("TierGangster05", evolved.data.id);
 		Assert.DoesNotContain(evolved, before);
 		Assert.Null(profile.gangstersInventory[ids[0]]);
 		Assert.Null(profile.gangstersInventory[ids[1]]);
@@ -108,7 +108,7 @@ public class GangJobsTests
 	[Fact]
 	public void TrainingBeyondThePurseEvolvingBelowTheTopLevelAndSellingTheLeaderAreRefused()
 	{
-		string[] ids = Player("Gangster07@19", "Gangster02", "Gangster03", "Gangster01", "EvoMaterial01", "EvoMaterial01");
+		string[] ids = Player("TierGangster07@19", "TierGangster02", "TierGangster03", "TierGangster01", "EvoMaterial01", "EvoMaterial01");
 		PlayerProfile profile = GameManager.instance.profile;
 		int soft = profile.money.ToMoney().soft;
 		int count = profile.gangstersInventory.Count;
@@ -138,7 +138,7 @@ public class GangJobsTests
 	[Fact]
 	public void SellGangstersForSoftMoney()
 	{
-		string[] ids = Player("Gangster07@3", "Gangster02");
+		string[] ids = Player("TierGangster07@3", "TierGangster02");
 		PlayerProfile profile = GameManager.instance.profile;
 		int soft = profile.money.ToMoney().soft;
 		GameRun.Play("tap buttonTabSell/button\nframes 5");

@@ -36,7 +36,12 @@ public class Equipment : IFillableFromTable
 	{
 		if (!string.IsNullOrEmpty(itemId))
 		{
-			AddItem(GameManager.instance.database[itemId] as DataEquippable);
+			DataEquippable item = GameManager.instance.database[itemId] as DataEquippable;
+			AddItem(item);
+			if (item is DataWeapon && itemId.Contains("Dual"))
+			{
+				AddItem(((DataWeapon)item).CreateSecondary());
+			}
 		}
 	}
 }

@@ -82,7 +82,7 @@ public class CardHouse : Card
 		{
 			return null;
 		}
-		return data.combats[Mathf.Min(_progress, data.combats.Length - 1)];
+		return data.combats[0];
 	}
 
 	public int GetRequiredEnergy()
