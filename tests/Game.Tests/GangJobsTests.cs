@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +60,11 @@ public class GangJobsTests
 	public void TrainAGangsterByFeedingItCards()
 	{
 		string[] ids = Player("TierGangster04", "TierGangster04", "TierGangster04", "TierGangster04", "TierGangster04", "TierGangster04");
+		// named (a guest scores no event points), then back with the server's clock in the 2037 gang XP event
+		GameRun.Play("tap buttonBack\nframes 30\ntap buttonLeft\nframes 5\ntap ButtonChangeName\nframes 5\ntap buttonLeft\nframes 5\ntype textInputField trainer\ntap buttonStart\nframes 30");
+		string server = Environment.GetEnvironmentVariable("GAMESPY_STANDIN_DATA");
+		File.WriteAllText(server, File.ReadAllText(server).Replace("\"ClockOffsetSeconds\":0", "\"ClockOffsetSeconds\":" + (int)(new DateTime(2037, 1, 10) - DateTime.UtcNow).TotalSeconds));
+		GameRun.Start("frames 60");
 		PlayerProfile profile = GameManager.instance.profile;
 		int soft = profile.money.ToMoney().soft;
 		int count = profile.gangstersInventory.Count;
@@ -77,6 +83,10 @@ public class GangJobsTests
 		Assert.Equal(soft - 100, profile.money.ToMoney().soft);
 		Assert.Equal(count - 5, profile.gangstersInventory.Count);
 		Assert.NotNull(Window<PopupGangsterInfo>());
+		Assert.Equal(15, GameSpyObject.Instance.LBProfile.GetCurrentEventScore().ScoreValue); // 150 XP x 0.1 during the gang XP event
+		GameManager.instance.SaveProgressImmediately();
+		GameRun.Play("frames 5");
+		Assert.Contains("\"event_score_2\":\"15\"", File.ReadAllText(server));
 	}
 
 	[Fact]
