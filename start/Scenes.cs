@@ -75,6 +75,12 @@ public static class Scenes
 		EngineHost.RegisterPrefab("android/ButtonGifting", ((SlicedButtonView)Resources.Load("Prefabs/ButtonGifting/SlicedButtonView", typeof(SlicedButtonView))).gameObject);
 		Prefab<CardGangsterViewBig>("CardGangsterBigView");
 		MultiPrefabsController bankRow = Blank<MultiPrefabsController>();
+		bankRow.gameObject.AddComponent<PageListItemContainer>();
+		Part<SlicedTensileSprite>("View", Window<PopupBankMini>().buttonTapjoy.transform);
+		PopupCombatPoints combatPoints = Window<PopupCombatPoints>();
+		combatPoints.textRank.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_STATUS_BAR_LVL";
+		combatPoints.textCurrentPoints.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_COMBAT_POINTS_CURRENT";
+		combatPoints.textPointsReward.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_SOCIAL_POINTS_BONUS_PRECOMBAT";
 		bankRow.prefabs = new GameObject[] { Prefab<CurrencyStoreFrontItem>("StoreCurrency").gameObject };
 		Window<PopupBank>().scrollList._itemPrefab = bankRow.gameObject;
 		Window<PopupHire>().scrollListPacks._itemPrefab = Blank<CardPackView>().gameObject;
