@@ -59,6 +59,16 @@ public static class Scenes
 		return (T)Resources.Load("UIPrefabs/" + typeof(T).Name, typeof(T));
 	}
 
+	static void ExpandedList(ExpandedListController page, ILExpandedController item, UIButton itemButton, WindowExpandedDescription window)
+	{
+		itemButton.scriptWithMethodToInvoke = item;
+		itemButton.methodToInvoke = "OnExpand";
+		page.scrollList._itemPrefab = item.gameObject;
+		window.buttonClose.scriptWithMethodToInvoke = window;
+		window.buttonClose.methodToInvoke = "OnClose";
+		page.windowDescriptionPrefab = window.gameObject;
+	}
+
 	static GameObject Add(string name, Transform parent)
 	{
 		GameObject go = new GameObject(name);
@@ -164,21 +174,9 @@ public static class Scenes
 		PopupFriends friends = Window<PopupFriends>();
 		friends.scrollList._itemPrefab = Blank<CardGangsterView>().gameObject;
 		ILMessage message = Blank<ILMessage>();
-		message.button.scriptWithMethodToInvoke = message;
-		message.button.methodToInvoke = "OnExpand";
-		friends.pageMessages.scrollList._itemPrefab = message.gameObject;
-		WindowMessageDescription messageWindow = Blank<WindowMessageDescription>();
-		messageWindow.buttonClose.scriptWithMethodToInvoke = messageWindow;
-		messageWindow.buttonClose.methodToInvoke = "OnClose";
-		friends.pageMessages.windowDescriptionPrefab = messageWindow.gameObject;
+		ExpandedList(friends.pageMessages, message, message.button, Blank<WindowMessageDescription>());
 		ILLBRecord record = Blank<ILLBRecord>();
-		record.button.scriptWithMethodToInvoke = record;
-		record.button.methodToInvoke = "OnExpand";
-		friends.pageLeaderboards.scrollList._itemPrefab = record.gameObject;
-		WindowScoreDescription scoreWindow = Blank<WindowScoreDescription>();
-		scoreWindow.buttonClose.scriptWithMethodToInvoke = scoreWindow;
-		scoreWindow.buttonClose.methodToInvoke = "OnClose";
-		friends.pageLeaderboards.windowDescriptionPrefab = scoreWindow.gameObject;
+		ExpandedList(friends.pageLeaderboards, record, record.button, Blank<WindowScoreDescription>());
 
 		GameObject tutorial = new GameObject("Tutorial");
 		tutorial.AddComponent<Tutorial>();

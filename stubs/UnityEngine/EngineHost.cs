@@ -125,11 +125,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void AddResourceFolder(string folder)
-		{
-			Resources.AddFolder(folder);
-		}
-
 		public static void Pause(bool paused)
 		{
 			Broadcast("OnApplicationPause", paused, true, false);

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input (Unity engine): reads the input state that the host sets for one frame; no device is read.
+// Stand-in for UnityEngine.Input (Unity engine): the keys the host presses, for one frame; no device is read, so no finger
+// touches the screen (the host taps controls through EZ GUI).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,13 +7,11 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly Dictionary<KeyCode, int> _keysUp = new Dictionary<KeyCode, int>();
-		static Touch[] _touches = new Touch[0];
-		static int _touchesFrame = -1;
 
 		public static bool multiTouchEnabled = true;
 
-		public static Touch[] touches { get { return _touchesFrame == EngineHost.frame ? (Touch[])_touches.Clone() : new Touch[0]; } }
-		public static int touchCount { get { return _touchesFrame == EngineHost.frame ? _touches.Length : 0; } }
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return 0; } }
 
 		public static Touch GetTouch(int index) { return touches[index]; }
 
@@ -31,14 +30,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			_keysUp.Clear();
-			_touchesFrame = -1;
-		}
-
-		// Host side: these fingers are on the screen in the next frame that runs (or in the running one).
-		public static void SetTouches(params Touch[] touches)
-		{
-			_touches = touches ?? new Touch[0];
-			_touchesFrame = EngineHost.frame;
 		}
 	}
 }

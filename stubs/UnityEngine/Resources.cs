@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		const int PlaceholderDepth = 3;
 		static readonly string[] TextExtensions = { ".txt", ".bytes", ".xml", ".json", ".csv", ".html", ".htm", ".yaml" };
-		static readonly List<string> _hostFolders = new List<string>();
 		static readonly Dictionary<string, TextAsset> _files = new Dictionary<string, TextAsset>();
 		static readonly Dictionary<string, GameObject> _placeholders = new Dictionary<string, GameObject>();
 		static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
@@ -66,19 +65,12 @@ namespace UnityEngine
 		{
 		}
 
-		internal static void AddFolder(string folder)
-		{
-			_hostFolders.Add(folder);
-			_files.Clear();
-		}
-
 		internal static void Clear()
 		{
 			foreach (GameObject go in _placeholders.Values)
 				go.destroyed = true;
 			_placeholders.Clear();
 			_assets.Clear();
-			_hostFolders.Clear();
 			_files.Clear();
 		}
 
@@ -87,9 +79,7 @@ namespace UnityEngine
 			TextAsset asset;
 			if (_files.TryGetValue(path, out asset))
 				return asset;
-			List<string> folders = new List<string>(_hostFolders);
-			folders.AddRange(ProjectFolders());
-			foreach (string folder in folders)
+			foreach (string folder in ProjectFolders())
 			{
 				foreach (string extension in TextExtensions)
 				{

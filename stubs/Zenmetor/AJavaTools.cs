@@ -1,5 +1,5 @@
 // Stand-in for AJavaTools (the maker's Android bridge): a Google build with no keys; alerts wait for the host's
-// answer (UI.PendingAlert, UI.AnswerAlert); a relaunch quits and sets Util.RelaunchRequested; the APK signature
+// answer (UI.PendingAlert, UI.AnswerAlert); a relaunch quits; the APK signature
 // check stays in force and never passes here.
 using System.Collections.Generic;
 using com.unity3d.player;
@@ -18,11 +18,6 @@ public static class AJavaTools
 			{ "BUILD_TYPE", "google" },
 			{ "IAP_ORDERING", "iiiiiiiiii" },
 		};
-
-		public static void SetProperty(string key, string value)
-		{
-			values[key] = value;
-		}
 
 		public static string GetProperty(string key, string def)
 		{
@@ -146,16 +141,10 @@ public static class AJavaTools
 		public const int ButtonNeutral = -3;
 
 		private static Alert pendingAlert;
-		private static bool progressShown;
 
 		public static Alert PendingAlert
 		{
 			get { return pendingAlert; }
-		}
-
-		public static bool ProgressShown
-		{
-			get { return progressShown; }
 		}
 
 		public static string GetString(string key)
@@ -201,24 +190,15 @@ public static class AJavaTools
 
 		public static void StartIndeterminateProgress(int style)
 		{
-			progressShown = true;
 		}
 
 		public static void StopIndeterminateProgress()
 		{
-			progressShown = false;
 		}
 	}
 
 	public static class Util
 	{
-		private static bool relaunchRequested;
-
-		public static bool RelaunchRequested
-		{
-			get { return relaunchRequested; }
-		}
-
 		public static void VerifySignature()
 		{
 			Debug.LogError("AJavaTools: the APK signature is not verified (no signed package on this device)");
@@ -232,7 +212,6 @@ public static class AJavaTools
 		public static void RelaunchGame(int delayMs)
 		{
 			Debug.Log("AJavaTools: relaunch in " + delayMs + " ms");
-			relaunchRequested = true;
 			Application.Quit();
 		}
 	}
