@@ -4,6 +4,6 @@ using UnityEngine;
 [RequireComponent(typeof(MeshRenderer))]
 public class RGSpriteBase : MonoBehaviour
 {
-	public float width;
-	public float height;
+    public float width;
+    public float height;
 }

@@ -1,5 +1,5 @@
 public enum MeshBundleType
 {
-	Regular,
-	Skinned
+    Regular,
+    Skinned
 }

@@ -1,6 +1,6 @@
 public enum RayTypes
 {
-	RAY_BURST,
-	RAY_SUPERBURST,
-	RAY_BOOSTED
+    RAY_BURST,
+    RAY_SUPERBURST,
+    RAY_BOOSTED
 }

@@ -3,6 +3,6 @@ using System;
 [Serializable]
 public class Prefs
 {
-	public bool pushNotification;
-	public bool wasAutoCombatTutorial;
+    public bool pushNotification;
+    public bool wasAutoCombatTutorial;
 }

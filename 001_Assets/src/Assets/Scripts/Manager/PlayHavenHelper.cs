@@ -2,129 +2,129 @@ using System.Collections.Generic;
 
 public class PlayHavenHelper
 {
-	private const string FAIL_MISSION_PREFIX = "fail_mission_";
+    private const string FAIL_MISSION_PREFIX = "fail_mission_";
 
-	private List<string[]> _placements = new List<string[]>();
-	private bool _active;
-	private bool _missionFailed;
-	private bool _socialPointsMaxReported;
-	private string _leaderColor;
+    private List<string[]> _placements = new List<string[]>();
+    private bool _active;
+    private bool _missionFailed;
+    private bool _socialPointsMaxReported;
+    private string _leaderColor;
 
-	public void Init()
-	{
-		_active = true;
-	}
+    public void Init()
+    {
+        _active = true;
+    }
 
-	public void Destroy()
-	{
-		_active = false;
-		_placements.Clear();
-	}
+    public void Destroy()
+    {
+        _active = false;
+        _placements.Clear();
+    }
 
-	public void Update()
-	{
-		if (_active && _placements.Count > 0)
-		{
-			string[] placement = _placements[0];
-			_placements.RemoveAt(0);
-			RequestContent(placement[0]);
-		}
-	}
+    public void Update()
+    {
+        if (_active && _placements.Count > 0)
+        {
+            string[] placement = _placements[0];
+            _placements.RemoveAt(0);
+            RequestContent(placement[0]);
+        }
+    }
 
-	private void RequestContent(string placement)
-	{
-		Helpers.LogToConsoleAndFileAsDev("PlayHaven: no content for placement " + placement);
-	}
+    private void RequestContent(string placement)
+    {
+        Helpers.LogToConsoleAndFileAsDev("PlayHaven: no content for placement " + placement);
+    }
 
-	public void AddPlacement(string[] placement)
-	{
-		if (placement.Length > 1 && placement[1] == "true")
-		{
-			RequestContent(placement[0]);
-			return;
-		}
-		foreach (string[] queued in _placements)
-		{
-			if (queued[0] == placement[0])
-			{
-				return;
-			}
-		}
-		_placements.Add(placement);
-	}
+    public void AddPlacement(string[] placement)
+    {
+        if (placement.Length > 1 && placement[1] == "true")
+        {
+            RequestContent(placement[0]);
+            return;
+        }
+        foreach (string[] queued in _placements)
+        {
+            if (queued[0] == placement[0])
+            {
+                return;
+            }
+        }
+        _placements.Add(placement);
+    }
 
-	private void AddPlacement(string placement)
-	{
-		AddPlacement(new string[] { placement, "false" });
-	}
+    private void AddPlacement(string placement)
+    {
+        AddPlacement(new string[] { placement, "false" });
+    }
 
-	public void OnFailMission(string placement)
-	{
-		if (placement.StartsWith(FAIL_MISSION_PREFIX))
-		{
-			_missionFailed = true;
-		}
-	}
+    public void OnFailMission(string placement)
+    {
+        if (placement.StartsWith(FAIL_MISSION_PREFIX))
+        {
+            _missionFailed = true;
+        }
+    }
 
-	public void OnFinishCombat(string combatId)
-	{
-		if (!_missionFailed)
-		{
-			AddPlacement("mission_complete_" + combatId);
-		}
-		_missionFailed = false;
-	}
+    public void OnFinishCombat(string combatId)
+    {
+        if (!_missionFailed)
+        {
+            AddPlacement("mission_complete_" + combatId);
+        }
+        _missionFailed = false;
+    }
 
-	public void OnLevelUp(int level)
-	{
-		AddPlacement("level_up_" + level);
-	}
+    public void OnLevelUp(int level)
+    {
+        AddPlacement("level_up_" + level);
+    }
 
-	public void OnFinishedSpecialDungeon(CombatRules.CombatMode mode, CardHouse house)
-	{
-		if (mode == CombatRules.CombatMode.PVE && house != null && house.data.map.special)
-		{
-			AddPlacement("special_dungeon_finished_" + house.data.map.id);
-		}
-	}
+    public void OnFinishedSpecialDungeon(CombatRules.CombatMode mode, CardHouse house)
+    {
+        if (mode == CombatRules.CombatMode.PVE && house != null && house.data.map.special)
+        {
+            AddPlacement("special_dungeon_finished_" + house.data.map.id);
+        }
+    }
 
-	public void OnSocialPointsAdd(int points)
-	{
-		bool max = points >= GameManager.instance.consts.maxSocialPoints;
-		if (max && !_socialPointsMaxReported)
-		{
-			AddPlacement("social_points_max");
-		}
-		_socialPointsMaxReported = max;
-	}
+    public void OnSocialPointsAdd(int points)
+    {
+        bool max = points >= GameManager.instance.consts.maxSocialPoints;
+        if (max && !_socialPointsMaxReported)
+        {
+            AddPlacement("social_points_max");
+        }
+        _socialPointsMaxReported = max;
+    }
 
-	public void OnPurchaseCard()
-	{
-		AddPlacement("elite_card_purchased");
-	}
+    public void OnPurchaseCard()
+    {
+        AddPlacement("elite_card_purchased");
+    }
 
-	public void OnEvolveCard()
-	{
-		AddPlacement("card_evolved");
-	}
+    public void OnEvolveCard()
+    {
+        AddPlacement("card_evolved");
+    }
 
-	public void OnTrainCard()
-	{
-		AddPlacement("card_trained");
-	}
+    public void OnTrainCard()
+    {
+        AddPlacement("card_trained");
+    }
 
-	public void PlayhavenLeaderColor(CardGangster leader)
-	{
-		if (leader == null || leader.data.color == null || leader.data.color.id == _leaderColor)
-		{
-			return;
-		}
-		_leaderColor = leader.data.color.id;
-		AddPlacement("leader_color_" + _leaderColor);
-	}
+    public void PlayhavenLeaderColor(CardGangster leader)
+    {
+        if (leader == null || leader.data.color == null || leader.data.color.id == _leaderColor)
+        {
+            return;
+        }
+        _leaderColor = leader.data.color.id;
+        AddPlacement("leader_color_" + _leaderColor);
+    }
 
-	public void PurchaseInitiatedHandler(string id)
-	{
-		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", id);
-	}
+    public void PurchaseInitiatedHandler(string id)
+    {
+        GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", id);
+    }
 }

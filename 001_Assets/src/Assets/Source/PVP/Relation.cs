@@ -1,6 +1,6 @@
 public enum Relation
 {
-	FRIEND,
-	INVITED_FRIEND,
-	EXPLORER
+    FRIEND,
+    INVITED_FRIEND,
+    EXPLORER
 }

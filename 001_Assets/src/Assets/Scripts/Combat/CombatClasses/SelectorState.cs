@@ -1,7 +1,7 @@
 public enum SelectorState
 {
-	NONE,
-	ATTACK,
-	SUPPORT,
-	ACTION
+    NONE,
+    ATTACK,
+    SUPPORT,
+    ACTION
 }

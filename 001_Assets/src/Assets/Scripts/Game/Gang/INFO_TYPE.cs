@@ -1,7 +1,7 @@
 public enum INFO_TYPE
 {
-	LEVEL,
-	DAMAGE,
-	HEALTH,
-	COST
+    LEVEL,
+    DAMAGE,
+    HEALTH,
+    COST
 }
