@@ -91,7 +91,10 @@ public static class Scenes
 		combatPoints.textRank.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_STATUS_BAR_LVL";
 		combatPoints.textCurrentPoints.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_COMBAT_POINTS_CURRENT";
 		combatPoints.textPointsReward.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_SOCIAL_POINTS_BONUS_PRECOMBAT";
-		bankRow.prefabs = new GameObject[] { Prefab<CurrencyStoreFrontItem>("StoreCurrency").gameObject };
+		CurrencyStoreFrontItem storeCurrency = Prefab<CurrencyStoreFrontItem>("StoreCurrency");
+		storeCurrency.buyButton.transform.parent = storeCurrency.iap.transform;
+		storeCurrency.tapjoyButton.transform.parent = storeCurrency.tapjoy.transform;
+		bankRow.prefabs = new GameObject[] { storeCurrency.gameObject };
 		Window<PopupBank>().scrollList._itemPrefab = bankRow.gameObject;
 		Window<PopupHire>().scrollListPacks._itemPrefab = Blank<CardPackView>().gameObject;
 		HirePackContent hireContent = Window<PopupHire>().hirePackContentPrefab;

@@ -1,6 +1,6 @@
-// Stand-in for Zenmetor.IAP (the maker's older in-app-purchase facade): a purchase goes to the billing side of the
-// in-app-purchase plug-in that the game started, which answers the game's plug-in object as for any purchase.
-using com.zenmetor.plugins.ainapppurchase.unity;
+// Stand-in for Zenmetor.IAP (the maker's older in-app-purchase facade, which sits on the plug-in's facade): a purchase
+// is requested through Zenmetor.Plugins.AInAppPurchase.AInAppPurchase, found by name in the game's assembly.
+using System;
 
 namespace Zenmetor
 {
@@ -30,8 +30,6 @@ namespace Zenmetor
 			}
 		}
 
-		private const int InAppPurchaseType = 1;
-
 		private static bool processing;
 
 		public static void StartProcessing()
@@ -46,12 +44,14 @@ namespace Zenmetor
 
 		public static void StartTransaction(string productId)
 		{
-			if (!processing || UnityAInAppPurchase.live.Count == 0)
+			if (!processing)
 			{
-				UnityEngine.Debug.LogError("IAP.StartTransaction(" + productId + "): billing is not running");
+				UnityEngine.Debug.LogError("IAP.StartTransaction(" + productId + "): processing is not started");
 				return;
 			}
-			UnityAInAppPurchase.live[UnityAInAppPurchase.live.Count - 1].requestPurchase(productId, InAppPurchaseType, string.Empty);
+			Type facade = Type.GetType("Zenmetor.Plugins.AInAppPurchase.AInAppPurchase, Game");
+			Type itemType = Type.GetType("Zenmetor.Plugins.AInAppPurchase.ItemType, Game");
+			facade.GetMethod("RequestPurchase", new Type[] { typeof(string), itemType }).Invoke(null, new object[] { productId, Enum.Parse(itemType, "InAppPurchase") });
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using com.zenmetor.plugins.ainapppurchase.unity;
 using UnityEngine;
@@ -127,11 +128,16 @@ public class EconomyJobsTests
 	}
 
 	[Fact]
-	public void BankPurchasesAreAnsweredUnpaidAndNothingIsCredited()
+	public void BankShowsEveryPackOfItsGroupAndPurchasesAreAnsweredUnpaidAndNothingIsCredited()
 	{
 		StringWriter log = Player("\ntap buttonStore/button\nframes 5");
-		CurrencyStoreFrontItem tile = UnityEngine.Object.FindObjectOfType(typeof(CurrencyStoreFrontItem)) as CurrencyStoreFrontItem;
-		Assert.False(tile.buyButton.gameObject.active);
+		List<string> tiles = new List<string>();
+		foreach (CurrencyStoreFrontItem tile in UnityEngine.Object.FindObjectsOfType(typeof(CurrencyStoreFrontItem)))
+			tiles.Add(tile.tapjoy.active ? tile.textDescAdd.Text : tile.textDesc.Text + (tile.notAvailable.IsHidden() ? "" : " n/a"));
+		Assert.Equal(new[] { "[#FFCD2C]Free gold", "[#FFCD2C]ѫ 50[#FFFFFF] n/a", "[#FFCD2C]ѫ 150[#FFFFFF] n/a" }, tiles.ToArray());
+		Assert.Null(GameObject.Find("buyButton"));
+		GameRun.Play("tap tapjoyButton\nframes 5");
+		Assert.Equal("PopupFreeGold", Shown());
 		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.btg2.hc02");
 		GameRun.Play("frames 5");
 		Assert.Equal("The purchase failed.", Shown());
@@ -140,7 +146,7 @@ public class EconomyJobsTests
 	}
 
 	[Fact]
-	public void PaidBankPurchaseCreditsTheCurrencyConfirmsTheReceiptAndSavesAndAnUnconfirmedOneIsRecovered()
+	public void PaidBankPurchaseCreditsTheCurrencyConfirmsTheReceiptAndSavesAndAnUnconfirmedOneIsRecoveredAndTheSpenderLevelIsKeptPerPlayer()
 	{
 		UnityAInAppPurchase.TestSetPaid(true);
 		UnityAInAppPurchase.TestSetPrice("com.zenmetor.btg2.hc02", "$4.99");
@@ -153,9 +159,13 @@ public class EconomyJobsTests
 			Assert.Contains("Confirm(token=token.", log.ToString());
 
 			GameRun.Play("tap buyButton");
+			log = new StringWriter();
+			Console.SetOut(log);
 			GameRun.Start("frames 60\ntap buttonBack\nframes 10");
 			Assert.Equal(320, Cash.hard);
 			Assert.Equal(320, (int)Saved()["CurrentHardCurrency"]);
+			Assert.Matches("IAP_COMPLETED .*Gold02.*Spender Level, 1,", log.ToString());
+			Assert.Contains("Spender Level, 0,", Player("\ntap buttonStore/button\nframes 5").ToString());
 		}
 		finally
 		{
@@ -187,24 +197,36 @@ public class EconomyJobsTests
 	[Fact]
 	public void NotEnoughCashConvertsHardToSoftForTheWholeDeficitBuyingHardCurrencyFirstWhenShort()
 	{
+		StringWriter log = Player("");
+		Money price = new Money(1500, 0, 0);
+		Convert(price);
+		Assert.Equal(1500, price.soft);
+		Assert.Equal(new[] { 1500, 17 }, new[] { Cash.soft, Cash.hard });
+		Assert.Equal("Exchange complete.", Shown());
+
+		Convert(new Money(7500, 0, 0));
+		Assert.Equal("The purchase failed.", Shown());
+		Assert.Matches("A_IAP_PURCHASE_REQUESTED .*com.zenmetor.btg2.hc01", log.ToString());
+		Assert.Contains("AInAppPurchase.Android: onPurchaseResponse: error||com.zenmetor.btg2.hc01|", log.ToString());
 		UnityAInAppPurchase.TestSetPaid(true);
 		try
 		{
-			Player("");
-			Money price = new Money(1500, 0, 0);
-			WindowManager.instance.ShowWindow<PopupNotEnoughCash>("PopupNotEnoughCash").SetData(price, 1);
-			GameRun.Play("tap buttonConvert\nframes 2");
-			Assert.Equal(1500, price.soft);
-			Assert.Equal(new[] { 1500, 17 }, new[] { Cash.soft, Cash.hard });
-			Assert.Equal("Exchange complete.", Shown());
-
-			WindowManager.instance.ShowWindow<PopupNotEnoughCash>("PopupNotEnoughCash").SetData(new Money(7500, 0, 0), 1);
-			GameRun.Play("tap buttonConvert\nframes 10");
+			Convert(new Money(7500, 0, 0));
+			Assert.Equal("The purchase failed.", Shown());
+			UnityAInAppPurchase.TestSetPrice("com.zenmetor.btg2.hc01", "$1.99");
+			Convert(new Money(7500, 0, 0));
 			Assert.Equal(new[] { 7500, 17 + 50 - 30 }, new[] { Cash.soft, Cash.hard });
 		}
 		finally
 		{
 			UnityAInAppPurchase.TestSetPaid(false);
+			UnityAInAppPurchase.TestSetPrice("com.zenmetor.btg2.hc01", null);
 		}
+	}
+
+	static void Convert(Money price)
+	{
+		WindowManager.instance.ShowWindow<PopupNotEnoughCash>("PopupNotEnoughCash").SetData(price, 1);
+		GameRun.Play("tap buttonConvert\nframes 10");
 	}
 }

@@ -97,7 +97,7 @@ public class MenuJobsTests
 		foreach (char c in "1211221")
 			GameRun.Play("tap buttonInfo" + c);
 		Assert.StartsWith(about, text.Text);
-		Assert.Contains(AJavaTools.Properties.GetFlurryKey(), text.Text.Substring(about.Length));
+		Assert.Contains(Zenmetor.UnityBuildSystem.BuildInfo.bundleId, text.Text.Substring(about.Length));
 	}
 
 	[Fact]

@@ -1,7 +1,8 @@
 // Stand-in for Java class com.zenmetor.plugins.ainapppurchase.unity.UnityAInAppPurchase (the billing side of the
 // maker's in-app-purchase plug-in). It answers through UnitySendMessage to the named Unity object and answers
 // unpaid: billing is not available, a purchase fails, nothing is owned, no receipt is verified. Only a test may set
-// it paid (TestSetPaid) and give the store's prices (TestSetPrice); then purchases are owned until confirmed.
+// it paid (TestSetPaid) and give the store's prices (TestSetPrice); then a purchase of a listed sku is owned until
+// confirmed, and one of a sku the store does not list fails.
 using System.Collections.Generic;
 using com.unity3d.player;
 
@@ -21,8 +22,6 @@ namespace com.zenmetor.plugins.ainapppurchase.unity
 		private static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
 		private static readonly List<Purchase> owned = new List<Purchase>();
 		private static int tokenCount;
-
-		internal static readonly List<UnityAInAppPurchase> live = new List<UnityAInAppPurchase>();
 
 		private readonly string unityObjectName;
 		private readonly object activityListener = new object();
@@ -51,7 +50,6 @@ namespace com.zenmetor.plugins.ainapppurchase.unity
 
 		public void init()
 		{
-			live.Add(this);
 			if (paid)
 			{
 				Send("onConnectionStatusChanged", "success|false|");
@@ -69,7 +67,6 @@ namespace com.zenmetor.plugins.ainapppurchase.unity
 
 		public void destroy()
 		{
-			live.Remove(this);
 		}
 
 		public bool isBillingSupported()
@@ -89,7 +86,7 @@ namespace com.zenmetor.plugins.ainapppurchase.unity
 
 		public void requestPurchase(string sku, int type, string payload)
 		{
-			if (!paid)
+			if (!paid || !prices.ContainsKey(sku))
 			{
 				Send("onPurchaseResponse", Join("error", string.Empty, sku, payload, string.Empty, string.Empty, type, 0));
 				return;

@@ -24,8 +24,6 @@ namespace Zenmetor.Plugins.AInAppPurchase
         public static event EventHandler<ReceiptReceivedEventArgs> PurchaseFailed;
         public static event EventHandler<ReceiptReceivedEventArgs> PurchaseCancelled;
 
-        public static bool IsBillingSupported { get; private set; }
-
         public static bool IsSubscriptionSupported { get; private set; }
 
         public static string UserID { get; private set; }
@@ -127,12 +125,10 @@ namespace Zenmetor.Plugins.AInAppPurchase
         static void HandleConnectionStatusChanged(object sender, ConnectionStatusChangedEventArgs e)
         {
             if (e.Status == ResponseStatus.Successful) {
-                IsBillingSupported = e.IsBillingSupported;
                 IsSubscriptionSupported = e.IsSubscriptionSupported;
                 UserID = e.UserID;
             } else {
                 log.E("Billing connection failed: {0}", e.Error);
-                IsBillingSupported = false;
                 IsSubscriptionSupported = false;
             }
         }

@@ -7,8 +7,6 @@ namespace Zenmetor.Plugins.AInAppPurchase
         public ConnectionStatusChangedEventArgs(bool connecting, bool billingSupported, bool subscriptionsSupported, string userId)
         {
             Status = ResponseStatus.Successful;
-            IsConnecting = connecting;
-            IsBillingSupported = billingSupported;
             IsSubscriptionSupported = subscriptionsSupported;
             UserID = userId;
         }
@@ -17,16 +15,11 @@ namespace Zenmetor.Plugins.AInAppPurchase
         {
             Status = status;
             Error = error;
-            IsConnecting = connecting;
         }
 
         public ResponseStatus Status { get; private set; }
 
         public string Error { get; private set; }
-
-        public bool IsConnecting { get; private set; }
-
-        public bool IsBillingSupported { get; private set; }
 
         public bool IsSubscriptionSupported { get; private set; }
 

@@ -9,22 +9,18 @@ namespace Zenmetor.Plugins.AInAppPurchase
         {
             Status = status;
             Message = message;
-            SKUs = new string[0];
             Items = new ItemDescription[0];
         }
 
         public StoreItemsReceivedEventArgs(IList<string> skus, List<ItemDescription> items)
         {
             Status = ResponseStatus.Successful;
-            SKUs = skus;
             Items = items;
         }
 
         public ResponseStatus Status { get; private set; }
 
         public string Message { get; private set; }
-
-        public IList<string> SKUs { get; private set; }
 
         public IList<ItemDescription> Items { get; private set; }
     }
