@@ -76,6 +76,12 @@ public static class Scenes
 		return go;
 	}
 
+	static void Under(GameObject parent, params Component[] parts)
+	{
+		foreach (Component part in parts)
+			part.transform.parent = parent.transform;
+	}
+
 	static void Prefabs()
 	{
 		GameObject gameSpy = new GameObject("GameSpyObj");
@@ -91,7 +97,9 @@ public static class Scenes
 		combatPoints.textRank.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_STATUS_BAR_LVL";
 		combatPoints.textCurrentPoints.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_COMBAT_POINTS_CURRENT";
 		combatPoints.textPointsReward.gameObject.AddComponent<LocalizationComponent>().textId = "IDS_TEXTS_SOCIAL_POINTS_BONUS_PRECOMBAT";
-		bankRow.prefabs = new GameObject[] { Prefab<CurrencyStoreFrontItem>("StoreCurrency").gameObject };
+		CurrencyStoreFrontItem currency = Prefab<CurrencyStoreFrontItem>("StoreCurrency");
+		Under(currency.tapjoy, currency.tapjoyButton, currency.tapjoyImageIcon);
+		bankRow.prefabs = new GameObject[] { currency.gameObject };
 		Window<PopupBank>().scrollList._itemPrefab = bankRow.gameObject;
 		Window<PopupHire>().scrollListPacks._itemPrefab = Blank<CardPackView>().gameObject;
 		HirePackContent hireContent = Window<PopupHire>().hirePackContentPrefab;
@@ -122,6 +130,7 @@ public static class Scenes
 		gangsters.training.gameObject.AddComponent<AnimatedXPBar>().bar = gangsters.barXP;
 		Window<PopupPostCombat>().barXP.bar.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam(), new SlicedProgressBar.BarParam() };
 		Window<PopupPostCombat>().scrollListDrops._itemPrefab = Blank<CardGangsterView>().gameObject;
+		Window<PopupPostCombat>().textDistrictReward.gameObject.AddComponent<Animation>();
 		Window<PopupComplete>().imageClanIcon.gameObject.AddComponent<Animation>();
 		Window<PopupMapProgression>().barProgress.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam() };
 		Window<PopupSpecialEvoMap>().scrollList._itemPrefab = Blank<CardGangsterViewLite>().gameObject;
@@ -162,6 +171,7 @@ public static class Scenes
 		PopupSimple simple = Window<PopupSimple>();
 		simple.buttonLeft.button.gameObject.name = "buttonLeft";
 		simple.buttonRight.button.gameObject.name = "buttonRight";
+		simple.buttonClose.button.gameObject.name = "buttonClose";
 
 		BuildingController building = Blank<BuildingController>();
 		building.gameObject.AddComponent<BuildingHouse>();
@@ -325,6 +335,7 @@ public static class Scenes
 		}
 		foreach (CombatButtonView button in new CombatButtonView[] { gui.bar.buttonAttack, gui.bar.buttonCover, gui.bar.buttonSupport, gui.bar.buttonInfo, gui.bar.buttonAbility })
 			button.content.AddComponent<SpriteText>();
+		Under(gui.bar.pvtCardActions, gui.bar.buttonAttack, gui.bar.buttonCover, gui.bar.buttonSupport, gui.bar.buttonInfo, gui.bar.buttonAbility, gui.bar.imageButtonAbilitySelection, gui.bar.buttonClose);
 		gui.buttonBlock.gameObject.AddComponent<UIButton>();
 		gui.popupBankMiniPrefab.transform.parent = null;
 		gui.popupBankMiniPrefab = Window<PopupBankMini>();

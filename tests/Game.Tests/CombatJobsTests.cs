@@ -33,12 +33,31 @@ public class CombatJobsTests
 	}
 
 	[Fact]
+	public void ADistrictCaptureWithoutARankUpGoesOnToTheMapByOk()
+	{
+		PlayerProfile profile = Player(10, 1, "TierGangster02", "TierGangster03", "TierGangster04");
+		profile.houseProgression["House0103"].SetStatus(CardHouse.STATUS.DONE);
+		Fight("Geometry0102");
+		GameRun.Play("tap PopupPrecombat/buttonFight\nframes 200\ntap autoFightButton\nframes 2\ntap PopupSimple/button\nframes 6000");
+		Assert.Equal(CardMap.STATUS.UNLOCKED, profile.mapProgress["Map02"].status);
+		Assert.Equal(1, profile.level);
+
+		GameRun.Play("tap PopupPostCombat/buttonOk\nframes 10");
+		Assert.Null(profile.combatResult);
+		Assert.Equal("Enjoying the game?", WindowManager.instance.GetCurWindow().GetComponent<PopupSimple>().textTitle.Text);
+		GameRun.Play("tap PopupSimple/buttonRight\nframes 10");
+		Assert.Null(WindowManager.instance.GetCurWindow());
+		Assert.Equal(GameManager.State.MAP_DISTRICT, GameManager.instance.currentState);
+	}
+
+	[Fact]
 	public void OrderCoverEndTheTurnSufferTheEnemyTurnThenForfeit()
 	{
 		PlayerProfile profile = Player(1, 0);
 		Fight("Geometry0101");
 		int soft = profile.money.ToMoney().soft;
 		GameRun.Play("tap PopupPrecombat/buttonFight\nframes 200");
+		Assert.Null(GameObject.Find("buttonAttack"));
 		Gangster ours = Fighter(CombatSpawner.ourSide);
 		GameRun.Play("tap ButtonChar1/selectButton/button\nframes 5\ntap buttonCover/button\nframes 30");
 		Assert.True(ours.Covered);

@@ -132,6 +132,7 @@ public class EconomyJobsTests
 		StringWriter log = Player("\ntap buttonStore/button\nframes 5");
 		CurrencyStoreFrontItem tile = UnityEngine.Object.FindObjectOfType(typeof(CurrencyStoreFrontItem)) as CurrencyStoreFrontItem;
 		Assert.False(tile.buyButton.gameObject.active);
+		Assert.False(tile.tapjoyButton.gameObject.active);
 		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.btg2.hc02");
 		GameRun.Play("frames 5");
 		Assert.Equal("The purchase failed.", Shown());

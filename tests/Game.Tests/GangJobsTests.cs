@@ -168,7 +168,10 @@ public class GangJobsTests
 		PlayerProfile profile = GameManager.instance.profile;
 		int limit = profile.gangstersInventory.limit;
 		int hard = profile.money.ToMoney().hard;
-		GameRun.Play("tap buttonTabAll/button\nframes 5\ntap buttonAddMoreSlots\nframes 5\ntap PopupSimple/button\nframes 90");
+		GameRun.Play("tap buttonTabAll/button\nframes 5\ntap buttonAddMoreSlots\nframes 5\ntap PopupSimple/buttonClose\nframes 5");
+		Assert.Equal(new[] { limit, hard }, new[] { profile.gangstersInventory.limit, profile.money.ToMoney().hard });
+		Assert.NotNull(Window<PopupGangsters>());
+		GameRun.Play("tap buttonAddMoreSlots\nframes 5\ntap PopupSimple/button\nframes 90");
 		Assert.Equal(limit + 5, profile.gangstersInventory.limit);
 		Assert.Equal(hard - 20, profile.money.ToMoney().hard);
 		Assert.Equal(limit + 5, GameObject.Find("PopupGangsters/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
