@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -68,6 +69,32 @@ public class AccountJobsTests
 		GameRun.Start("frames 60");
 		Assert.Equal(GameManager.State.INTRO, GameManager.instance.currentState);
 		Assert.StartsWith("Your account is blocked for suspicious activity.\nError code: 1500", ShownPopup().textMessage.Text);
+	}
+
+	[Fact]
+	public void FailedFirstSaveShowsTheCriticalErrorScreen()
+	{
+		GameRun.NewPlayer();
+		GameRun.Start("frames 5\ntap buttonTap\nframes 8");
+		Assert.Equal(PopupLogin.AuthState.WRITING_SAVE_DATA, GameSpyObject.Instance.LoginManager.State());
+		File.WriteAllText(ServerData(), Regex.Replace(File.ReadAllText(ServerData()), "\"Tickets\":{[^}]*}", "\"Tickets\":{}"));
+		GameRun.Play("frames 5");
+		Assert.StartsWith("A network error stopped the game. It will restart.\nError code: 17", ShownPopup().textMessage.Text);
+	}
+
+	[Fact]
+	public void RefusedStoredTokenBringsTheLoginScreenBack()
+	{
+		GameRun.NewPlayer();
+		GameRun.Start(NewAccount);
+		string login = GameManager.instance.profile.gamespyLogin;
+		EditServer("\"Nick\":\"" + login + "\"", "\"Nick\":\"GONE\"");
+		GameRun.Start("frames 60");
+		PopupToken popup = WindowManager.instance.GetShownWindow("PopupToken").GetComponent<PopupToken>();
+		Assert.Equal("This token does not exist.", popup.errorLabel.Text);
+		GameRun.Play("tap buttonClose\nframes 5\ntap buttonTap\nframes 60");
+		Assert.Equal(PopupLogin.AuthState.STATE_DONE, GameSpyObject.Instance.LoginManager.State());
+		Assert.NotEqual(login, GameManager.instance.profile.gamespyLogin);
 	}
 
 	[Fact]

@@ -18,8 +18,23 @@ public class CombatJobsTests
 		Assert.Equal(GameManager.State.COMBAT, GameManager.instance.currentState);
 		Assert.Equal(energy - 1, profile.energy.value);
 		Assert.Equal(4, System.Array.FindAll(Object.FindObjectsOfType(typeof(Gangster)), g => ((Gangster)g).SceneSide == CombatSpawner.ourSide).Length);
+		Assert.Equal(Fighter(CombatSpawner.ourSide).maxHealth, Fighter(CombatSpawner.ourSide).Health);
 
-		GameRun.Play("tap autoFightButton\nframes 2\ntap PopupSimple/button\nframes 6000");
+		Combat combat = ((CombatRules)Object.FindObjectOfType(typeof(CombatRules))).combat;
+		GameRun.Play("tap autoFightButton\nframes 2\ntap PopupSimple/button");
+		int wave = -1, side = -1;
+		for (int i = 0; i < 3000 && GameManager.instance.currentState == GameManager.State.COMBAT; i++)
+		{
+			GameRun.Play("frames 1");
+			if (combat.turn != 0 || combat.IsLoading() || combat.WaitsRunners())
+				continue;
+			if (wave != combat.wave)
+				side = combat.side;
+			wave = combat.wave;
+			Assert.Equal(side, combat.side);
+		}
+		Assert.Equal(1, wave);
+		GameRun.Play("frames 3000");
 		Assert.Equal(GameManager.State.MAP_DISTRICT, GameManager.instance.currentState);
 		Assert.Equal("MapGlobal", GameManager.instance.GetCurrentMap().id);
 		Assert.Equal(new[] { 2, 2 }, new[] { profile.level, profile.xp });
@@ -46,7 +61,7 @@ public class CombatJobsTests
 		Combat combat = ((CombatRules)Object.FindObjectOfType(typeof(CombatRules))).combat;
 		Assert.True(combat.turn >= 2);
 		Assert.Equal(CombatSpawner.ourSide, combat.side);
-		Assert.True(ours.Health < ours.maxHealth);
+		Assert.True(Fighter(CombatSpawner.enemySide).Covered);
 
 		GameRun.Play("tap menuButton\nframes 2\ntap buttonSurrender\nframes 2");
 		UIManager.Tap(((PopupSimple)Object.FindObjectOfType(typeof(PopupSimple))).buttonLeft.button.button);

@@ -23,6 +23,7 @@ public class EconomyJobsTests
 		GameRun.Start("frames 5\ntap buttonTap\nframes 60");
 		Profile.Tutorialstep = string.Empty;
 		GameManager.instance.SaveProgressImmediately();
+		GameRun.Play("frames 5");
 		StringWriter log = new StringWriter();
 		Console.SetOut(log);
 		GameRun.Start("frames 60\ntap buttonBack\nframes 30" + script);

@@ -137,6 +137,34 @@ public class SocialJobsTests
 		Assert.Equal(Zenmetor.Localization.Strings.GetStringFormat("IDS_TEXTS_LB_PLACE", 2), score.textPlace.Text);
 	}
 
+	[Fact]
+	public void EventCheckpointAndEndRewardsArePaidOnce()
+	{
+		string alice = Named("ALICE", null);
+		GameSpyObject.Instance.LBProfile.SetNewScore("weekly_regular_wins", 7, LeaderboardProfile.NewScoreAction.ADD);
+		GameManager.instance.SaveProgressImmediately();
+		GameRun.Play("frames 5");
+		string login = "frames 30\ntap buttonBack\nframes 120";
+		Restart(alice, login);
+		Assert.Equal("Checkpoint reached.\nCheckpoint:5\nReward:soft: 100\n", Popup().textMessage.Text);
+		Money cash = GameManager.instance.profile.money.ToMoney();
+		UIManager.Tap(Popup().button.button.button);
+		Assert.Equal(cash.soft + 100, GameManager.instance.profile.money.ToMoney().soft);
+		GameRun.Play("frames 5");
+		Restart(alice, login);
+		Assert.Null(WindowManager.instance.GetShownSimplePopup());
+
+		File.WriteAllText(Environment.GetEnvironmentVariable("GAMESPY_STANDIN_DATA"), Server().Replace("\"ClockOffsetSeconds\":0", "\"ClockOffsetSeconds\":" + (int)(new DateTime(2037, 1, 10) - DateTime.UtcNow).TotalSeconds));
+		Restart(alice, login);
+		Assert.StartsWith("The event Weekly wins is over.\nYour score: 7. Your place: 1.\nMedal: Tier 1", Popup().textMessage.Text);
+		cash = GameManager.instance.profile.money.ToMoney();
+		UIManager.Tap(Popup().button.button.button);
+		Assert.Equal(cash.hard + 50, GameManager.instance.profile.money.ToMoney().hard);
+		GameRun.Play("frames 5");
+		Restart(alice, login);
+		Assert.Null(WindowManager.instance.GetShownSimplePopup());
+	}
+
 	// A new player with the tutorial done who has chosen a name, on the map; the next one shares the first's server.
 	static string Named(string name, string first)
 	{

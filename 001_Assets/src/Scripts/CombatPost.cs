@@ -690,6 +690,11 @@ public class CombatPost : MonoBehaviour
 				float a = (float)pi.GetValue(obj, null);
 				pi.SetValue(obj, a * (100 + percent) / 100, null);
 			}
+			else if (pi.GetValue(obj, null).GetType() == typeof(int))
+			{
+				int a = (int)pi.GetValue(obj, null);
+				pi.SetValue(obj, (int)(a * (100 + percent) / 100), null);
+			}
 		}
 	}
 }

@@ -265,6 +265,8 @@ public class PopupLogin
 							else
 							{
 								_currentState = AuthState.CREATE_USER;
+								if (ShowTokenInputError != null)
+									ShowTokenInputError(Zenmetor.Localization.Strings.GetString("IDS_TEXTS_TOKEN_DOESNT_EXIST"));
 								ResetLoginInfo();
 							}
 						}
@@ -439,6 +441,8 @@ public class PopupLogin
                     Helpers.LogToConsoleAndFileAsDev("failure code: " + request.failureCode);
                     Helpers.LogToConsoleAndFileAsDev("failuer details: " + request.failureDetails);
                     _currentState = AuthState.NETWORK_ERROR;
+                    string debugMessage = "WriteRequest:" + request.failureCode + " (writing initial save)";
+                    _gameManager.OnCriticalNetworkError(ErrorCodes.Code.WRITE_INITIAL_SAVE_FAILURE, request.failureCode, debugMessage);
                 }
                 else if (request.status == Request.RequestStatus.Success)
                 {

@@ -55,7 +55,7 @@ public class LeaderboardProfile {
                 break;
 
             case LBPState.LBP_CHECKING_CURR_EVENT:
-                _lbpState = LBPState.LBP_IDLE;
+                _lbpState = LBPState.LBP_CHECKING_PREV_EVENT_REWARD_ELIGIBILITY;
                 break;
 
             case LBPState.LBP_CHECKING_PREV_EVENT_REWARD_ELIGIBILITY:
@@ -346,7 +346,7 @@ public class LeaderboardProfile {
         // money
         GameManager.instance.profile.AddMoney(reward.MoneyReward, GWalletTransaction.CREDIT_IN_GAME_AWARD, "Event Reward: " + eventData.title);
         
-        if(reward.PointsAcumulated >= 0 && reward.RewardTier >= 0) {
+        if(reward.PointsAcumulated >= 0 && (reward.RewardTier >= 0 || reward.Medal >= 0)) {
             GameManager.instance.profile.LastEventRewardDate = GameSpyObject.Instance.GSTime.GetTime().ToString();
         }
         // check points

@@ -150,6 +150,6 @@ public class DailyBonus
             profile.AddMoney(total, GWalletTransaction.CREDIT_IN_GAME_AWARD, "DailyBonus: day " + contDay + ", total " + comulDay);
             GameAnalytics.DailyBonus(total, contDay, comulDay, profile.level);
         }
-        GameManager.instance.SaveProgress();
+        GameManager.instance.SaveProgressImmediately();
     }
 }

@@ -246,7 +246,8 @@ public class ActionsFunctions : MonoBehaviour
     public void ChangeMaxHealth(FunctionAction p)
     {
         post.ChangeGangsterParam("maxHealth", p);
-        post.ChangeGangsterParam("Health", p);
+        if (!GameManager.instance.profile.combatSaved)
+            post.ChangeGangsterParam("Health", p);
     }
 	
 	public void ColoredRestoreHP(FunctionAction p)

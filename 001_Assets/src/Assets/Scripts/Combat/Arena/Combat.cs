@@ -355,6 +355,7 @@ public class Combat : MonoBehaviour, IFillableFromTable
         _rules.post.MessageToGangsters("OnKill", WasVictory() ? CombatSpawner.enemySide : CombatSpawner.ourSide);
         ++ wave;
         turn = 0;
+        _waitShooters = false;
         _rules.CreateWave();
 
         gameObject.SetActiveRecursively(false);
