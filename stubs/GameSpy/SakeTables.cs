@@ -21,7 +21,7 @@ namespace Gamespy
 			Dictionary<string, string> row = new Dictionary<string, string>(values);
 			row[SakeSchema.RECORD_ID] = (data.NextRecordId++).ToString(CultureInfo.InvariantCulture);
 			row[SakeSchema.OWNER_ID] = ownerId.ToString(CultureInfo.InvariantCulture);
-			row[SakeSchema.CREATED_AT] = SakeSchema.FormatDate(DateTime.UtcNow);
+			row[SakeSchema.CREATED_AT] = SakeSchema.FormatDate(DateTime.UtcNow.AddSeconds(data.ClockOffsetSeconds));
 			rows.Add(row);
 		}
 

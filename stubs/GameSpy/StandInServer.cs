@@ -1,6 +1,5 @@
-// Part of the local GameSpy stand-in server: its data file (setting GAMESPY_STANDIN_DATA, default in the temp folder), read-modify-written under a file lock per call so game processes share it; and its accounts.
+// Part of the local GameSpy stand-in server: its data file (setting GAMESPY_STANDIN_DATA, default in the temp folder; a new one starts from NewServerData.json), read-modify-written under a file lock per call so game processes share it; and its accounts.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Text.Json;
@@ -12,6 +11,7 @@ namespace Gamespy
 	internal static class StandInServer
 	{
 		public const string DATA_SETTING = "GAMESPY_STANDIN_DATA";
+		const string SEED = "NewServerData.json";
 
 		public static string DataPath()
 		{
@@ -58,11 +58,8 @@ namespace Gamespy
 
 		static ServerData NewData()
 		{
-			ServerData data = new ServerData();
-			Dictionary<string, string> status = new Dictionary<string, string>();
-			status["is_available"] = "true";
-			SakeTables.Insert(data, "server_status_and", 0, status);
-			return data;
+			using (Stream seed = typeof(StandInServer).Assembly.GetManifestResourceStream(SEED))
+				return JsonSerializer.Deserialize<ServerData>(seed);
 		}
 
 		public static QrResult CreateAccount(ServerData data, int namespaceId, string email, string nick, string password)

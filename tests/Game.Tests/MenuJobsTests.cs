@@ -122,9 +122,7 @@ public class MenuJobsTests
 	[Fact]
 	public void NewGameGoesThroughTheTutorialTableToItsEnd()
 	{
-		string partner = Partner();
 		GameRun.NewPlayer();
-		Environment.SetEnvironmentVariable("GAMESPY_STANDIN_DATA", Path.Combine(partner, "gamespy.dat"));
 		GameRun.Start("frames 5\ntap buttonTap\nframes 200");
 		PlayerProfile profile = GameManager.instance.profile;
 		Assert.Equal(GameManager.State.COMBAT, GameManager.instance.currentState);
@@ -167,6 +165,9 @@ public class MenuJobsTests
 		GameRun.Play("tap nextButton\nframes 5");
 		Assert.True(Tutorial.Completed());
 		Assert.Equal("", Saved());
+
+		GameRun.Play("tap buttonFight/button\nframes 60\ntap Geometry0102/button\nframes 30\ntap scrollListPartners/mover/CardGangsterView0/buttonSelection/button\ntap buttonAccept\nframes 5\ntap PopupPrecombat/buttonFight\nframes 200");
+		Assert.Equal(GameManager.State.COMBAT, GameManager.instance.currentState);
 	}
 
 	[Fact]
@@ -238,16 +239,5 @@ public class MenuJobsTests
 			GameRun.Play("tap ButtonChar" + (g.SceneId + 1) + "/selectButton/button\ntap " + order);
 		}
 		GameRun.Play("tap buttonNextTurn");
-	}
-
-	// A named player whose deck the first fight has filled: a coop partner on the server.
-	static string Partner()
-	{
-		string dir = GameRun.NewPlayer();
-		GameRun.Start("frames 5\ntap buttonTap\nframes 30");
-		GameManager.instance.profile.Tutorialstep = string.Empty;
-		GameManager.instance.SaveProgressImmediately();
-		GameRun.Start("frames 60\ntap buttonFriends/button\nframes 5\ntap PopupSimple/buttonLeft\nframes 5\ntype textInputField ALICE\ntap buttonStart\nframes 60\ntap PopupSimple/button\nframes 10");
-		return dir;
 	}
 }

@@ -12,6 +12,7 @@ public class SocialJobsTests
 	{
 		string alice = Named("ALICE", null);
 		string bob = Named("BOB", alice);
+		File.WriteAllText(Environment.GetEnvironmentVariable("GAMESPY_STANDIN_DATA"), Server().Replace("\"ClockOffsetSeconds\":0", "\"ClockOffsetSeconds\":259200"));
 		GameRun.Play("tap buttonTabSearch/button\nframes 5\ntype pageInviteFriend/textFieldFriendName NOBODY\ntap pageInviteFriend/buttonSearch\nframes 5");
 		PageInviteFriend search = (PageInviteFriend)UnityEngine.Object.FindObjectOfType(typeof(PageInviteFriend));
 		Assert.Equal(Zenmetor.Localization.Strings.GetString("IDS_TEXTS_ADD_FRIEND_USER_NOT_FOUND"), search.textWarn.Text);
@@ -86,7 +87,12 @@ public class SocialJobsTests
 	{
 		string alice = Named("ALICE", null);
 		string bob = Named("BOB", alice);
-		CoopPartner partner = Array.Find(PVECoopHelper.GetPotentialPartners(), p => p.GetPlayerName() == "ALICE");
+		CoopPartner partner = null;
+		for (int i = 0; i < 50 && partner == null; i++)
+		{
+			GameSpyObject.Instance.MatchmakingManager.ClearPickedCoopPartners();
+			partner = Array.Find(PVECoopHelper.GetPotentialPartners(), p => p.GetPlayerName() == "ALICE");
+		}
 		int points = GameManager.instance.profile.money.ToMoney().points;
 		bool bonus;
 		PVECoopHelper.FightDone(partner, PVPBattleSession.LastResult.WIN, out bonus);
