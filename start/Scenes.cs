@@ -207,11 +207,14 @@ public static class Scenes
 		more.buttonInfoLeft.gameObject.AddComponent<BoxCollider>();
 		more.buttonInfoRight.gameObject.AddComponent<BoxCollider>();
 		foreach (Settings settings in new Settings[] { more.settings, Window<PopupSettings>().settings })
+		{
 			foreach (SlicedProgressBar bar in new SlicedProgressBar[] { settings.barSFX, settings.barMusic })
 			{
 				bar.bars = new SlicedProgressBar.BarParam[] { new SlicedProgressBar.BarParam() };
 				bar.width = 60f;
 			}
+			settings.buttonSFX.width = settings.buttonMusic.width = 60f;
+		}
 	}
 
 	static void BootScene()
@@ -224,7 +227,9 @@ public static class Scenes
 		manager.IntroBlackScreen = (GameObject)Resources.Load("Prefabs/IntroBlackScreen", typeof(GameObject));
 		GameObject uiCamera = Add("UICamera", root.transform);
 		uiCamera.tag = "UICamera";
-		uiCamera.AddComponent<Camera>();
+		Camera camera = uiCamera.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = Utils.GetUICameraHeight() / 2f;
 		uiCamera.AddComponent<UIManager>();
 		uiCamera.AddComponent<WindowManager>();
 		Add("GameSpyObj", root.transform).AddComponent<GameSpyObject>();

@@ -122,6 +122,11 @@ public class SpriteText : MonoBehaviour
 			r.enabled = !state;
 	}
 
+	public bool IsHidden()
+	{
+		return hidden;
+	}
+
 	public void UpdateMesh()
 	{
 		MeshFilter mf = GetComponent<MeshFilter>();

@@ -31,8 +31,9 @@ public class UIManager : MonoBehaviour
 			detargeted.Add(id);
 	}
 
-	// Host: a touch down and release at the target's centre, as a player's tap. Returns whether the target took it.
-	public static bool Tap(IUIObject target)
+	// Host: a touch down at the fraction across the target's width (its centre: 0.5), held still for the frames
+	// (EZ GUI tells the target each frame), then lifted, as a player's tap or long press. Returns whether the target took it.
+	public static bool Tap(IUIObject target, float across = 0.5f, int heldFrames = 0)
 	{
 		if (target == null)
 			return false;
@@ -41,7 +42,7 @@ public class UIManager : MonoBehaviour
 		ptr.isTap = true;
 		SpriteRoot sprite = target as SpriteRoot;
 		Camera cam = sprite != null ? sprite.renderCamera : UICamera();
-		Vector3 pos = target.transform.position;
+		Vector3 pos = target.transform.TransformPoint(new Vector3(sprite != null ? (across - 0.5f) * sprite.width : 0f, 0f, 0f));
 		if (cam != null)
 			ptr.devicePos = cam.WorldToScreenPoint(pos);
 		ptr.hitInfo.point = pos;
@@ -49,8 +50,14 @@ public class UIManager : MonoBehaviour
 		ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
 		if (!Send(ptr))
 			return false;
+		ptr.evt = POINTER_INFO.INPUT_EVENT.NO_CHANGE;
+		for (int i = 0; i < heldFrames; i++)
+		{
+			EngineHost.Frame();
+			Send(ptr);
+		}
 		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
-		return Send(ptr);
+		return Send(ptr) || heldFrames > 0;
 	}
 
 	// Host: one pointer event; goes to ptr.targetObj (if live and not detargeted) and to every pointer listener.

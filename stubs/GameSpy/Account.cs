@@ -1,4 +1,4 @@
-// Stand-in for Gamespy.Authentication.Account (GameSpy SDK): creates and logs in accounts on the local stand-in server.
+// Stand-in for Gamespy.Authentication.Account (GameSpy SDK): creates and logs in accounts on the local stand-in server; without network each call fails with ErrorSendingRequest.
 using System.IO;
 using Gamespy.Common;
 using Gamespy.Qr;
@@ -16,7 +16,7 @@ namespace Gamespy.Authentication
 		{
 			try
 			{
-				Create_Result = StandInServer.Transact(d => StandInServer.CreateAccount(d, namespaceId, email, uniqueNick, password));
+				Create_Result = StandInServer.Reachable ? StandInServer.Transact(d => StandInServer.CreateAccount(d, namespaceId, email, uniqueNick, password)) : QrResult.ErrorSendingRequest;
 				return RequestState.Complete;
 			}
 			catch (IOException)
@@ -31,7 +31,7 @@ namespace Gamespy.Authentication
 			string ticket = null;
 			try
 			{
-				Authenticate_Result = StandInServer.Transact(d => StandInServer.Authenticate(d, namespaceId, uniqueNick, password, out profileId, out ticket));
+				Authenticate_Result = StandInServer.Reachable ? StandInServer.Transact(d => StandInServer.Authenticate(d, namespaceId, uniqueNick, password, out profileId, out ticket)) : QrResult.ErrorSendingRequest;
 			}
 			catch (IOException)
 			{

@@ -1,4 +1,4 @@
-// Stand-in for Gamespy.CloudStorage.GameDataTable (GameSpy SDK): Sake calls on one table of the local stand-in server; each completes at once (Error when its data file can't be reached).
+// Stand-in for Gamespy.CloudStorage.GameDataTable (GameSpy SDK): Sake calls on one table of the local stand-in server; each completes at once (Error when its data file can't be reached, ErrorSendingRequest without network).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +30,7 @@ namespace Gamespy.CloudStorage
 		{
 			try
 			{
-				Result = StandInServer.Transact(call);
+				Result = StandInServer.Reachable ? StandInServer.Transact(call) : SakeRequestResult.ErrorSendingRequest;
 			}
 			catch (IOException e)
 			{

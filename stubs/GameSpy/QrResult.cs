@@ -1,4 +1,4 @@
-// Stand-in for Gamespy.Qr.QrResult (GameSpy SDK): the result of an account call.
+// Stand-in for Gamespy.Qr.QrResult (GameSpy SDK): the result of an account call (ErrorSendingRequest: no network).
 namespace Gamespy.Qr
 {
 	public enum QrResult
@@ -7,6 +7,7 @@ namespace Gamespy.Qr
 		UniqueNicknameAlreadyInUse,
 		UserFoundForEmailButNotSamePassword,
 		UserNotFound,
-		InvalidPassword
+		InvalidPassword,
+		ErrorSendingRequest
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the GameSpy SDK's Sake result enum (Gamespy.CloudStorage): the result of a table call.
+// Stand-in for the GameSpy SDK's Sake result enum (Gamespy.CloudStorage): the result of a table call (ErrorSendingRequest: no network).
 namespace Gamespy.CloudStorage
 {
 	public enum SakeRequestResult
@@ -11,6 +11,7 @@ namespace Gamespy.CloudStorage
 		FieldTypeInvalid,
 		RecordLimitReached,
 		FilterInvalid,
-		SortInvalid
+		SortInvalid,
+		ErrorSendingRequest
 	}
 }

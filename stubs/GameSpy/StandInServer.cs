@@ -19,6 +19,11 @@ namespace Gamespy
 			return string.IsNullOrEmpty(path) ? Path.Combine(Path.GetTempPath(), "gamespy_standin.json") : Path.GetFullPath(path);
 		}
 
+		public static bool Reachable
+		{
+			get { return UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable; }
+		}
+
 		public static T Transact<T>(Func<ServerData, T> call)
 		{
 			string path = DataPath();

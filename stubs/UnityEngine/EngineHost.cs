@@ -125,6 +125,23 @@ namespace UnityEngine
 			}
 		}
 
+		// Whether the object's name, and its parents' names before it, end with the path (names joined by '/'; a
+		// leading '/' reaches up to a root), as GameObject.Find takes it.
+		public static bool Matches(GameObject go, string path)
+		{
+			string[] parts = path.Split('/');
+			if (go.name != parts[parts.Length - 1])
+				return false;
+			Transform t = go.transform;
+			for (int i = parts.Length - 2; i >= 0 && parts[i].Length > 0; i--)
+			{
+				t = t.parentT;
+				if (t == null || t.name != parts[i])
+					return false;
+			}
+			return !path.StartsWith("/") || t.parentT == null;
+		}
+
 		public static void Pause(bool paused)
 		{
 			Broadcast("OnApplicationPause", paused, true, false);

@@ -153,24 +153,9 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Split('/');
-			bool fromRoot = name.StartsWith("/");
 			foreach (GameObject go in EngineHost.objects)
 			{
-				if (!go.ActiveInHierarchy || go.name != parts[parts.Length - 1])
-					continue;
-				Transform t = go._transform;
-				bool match = true;
-				for (int i = parts.Length - 2; i >= 0 && parts[i].Length > 0; i--)
-				{
-					t = t.parentT;
-					if (t == null || t.name != parts[i])
-					{
-						match = false;
-						break;
-					}
-				}
-				if (match && (!fromRoot || t.parentT == null))
+				if (go.ActiveInHierarchy && EngineHost.Matches(go, name))
 					return go;
 			}
 			return null;

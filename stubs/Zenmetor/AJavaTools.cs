@@ -1,6 +1,5 @@
-// Stand-in for AJavaTools (the maker's Android bridge): a Google build with no keys; alerts wait for the host's
-// answer (UI.PendingAlert, UI.AnswerAlert); a relaunch quits; the APK signature
-// check stays in force and never passes here.
+// Stand-in for AJavaTools (the maker's Android bridge): a Google build with no keys; an alert is logged and waits for
+// the host's answer (UI.AnswerAlert); a relaunch quits; the APK signature check stays in force and never passes here.
 using System.Collections.Generic;
 using com.unity3d.player;
 using UnityEngine;
@@ -131,21 +130,11 @@ public static class AJavaTools
 		{
 			public string objectName;
 			public string method;
-			public string title;
-			public string message;
-			public string[] buttons;
 		}
 
 		public const int ButtonPositive = -1;
-		public const int ButtonNegative = -2;
-		public const int ButtonNeutral = -3;
 
 		private static Alert pendingAlert;
-
-		public static Alert PendingAlert
-		{
-			get { return pendingAlert; }
-		}
 
 		public static string GetString(string key)
 		{
@@ -157,9 +146,7 @@ public static class AJavaTools
 			pendingAlert = new Alert();
 			pendingAlert.objectName = objectName;
 			pendingAlert.method = method;
-			pendingAlert.title = title;
-			pendingAlert.message = message;
-			pendingAlert.buttons = new string[] { button1, button2, button3 };
+			Debug.Log("Alert: " + title + " | " + message + " | 1: " + button1 + " | 2: " + button2 + (string.IsNullOrEmpty(button3) ? "" : " | 3: " + button3));
 		}
 
 		public static void ShowExitPrompt(string title, string message)
@@ -169,13 +156,15 @@ public static class AJavaTools
 				GetString("exit_prompt_button_exit"), GetString("exit_prompt_button_cancel"), string.Empty);
 		}
 
-		public static void AnswerAlert(int button)
+		// Host side: the player taps the alert's button (Android's code: -1 for button 1, -2 for 2, -3 for 3); false when
+		// no alert shows.
+		public static bool AnswerAlert(int button)
 		{
 			Alert alert = pendingAlert;
 			pendingAlert = null;
 			if (alert == null)
 			{
-				return;
+				return false;
 			}
 			if (alert.objectName == null)
 			{
@@ -183,9 +172,10 @@ public static class AJavaTools
 				{
 					Application.Quit();
 				}
-				return;
+				return true;
 			}
 			UnityPlayer.UnitySendMessage(alert.objectName, alert.method, button.ToString());
+			return true;
 		}
 
 		public static void StartIndeterminateProgress(int style)

@@ -29,7 +29,7 @@ public class AccountJobsTests
 		File.WriteAllText(ServerData(), data.Replace(from, to));
 	}
 
-	static PopupSimple ShownPopup()
+	internal static PopupSimple ShownPopup()
 	{
 		GameObject popup = WindowManager.instance.GetShownSimplePopup();
 		return popup != null ? popup.GetComponent<PopupSimple>() : null;
@@ -186,19 +186,18 @@ public class AccountJobsTests
 	{
 		PlayerOnTheMap(GameRun.NewPlayer());
 		GameManager.instance.SpendEnergy(3);
-		EngineHost.Pause(true);
+		GameRun.Play("pause");
 		Assert.Contains(ANotificationManager.ScheduledNotifications, n => n.message == "Your energy is full again!" && n.seconds > 0);
-		EngineHost.Pause(false);
+		GameRun.Play("resume");
 		Assert.NotNull(WindowManager.instance.GetShownWindow(WindowList.PopupTimeRequestBlock));
 		GameRun.Play("frames 5");
 		Assert.Null(WindowManager.instance.GetShownWindow(WindowList.PopupTimeRequestBlock));
 		Assert.Empty(ANotificationManager.ScheduledNotifications);
 		Assert.False(EngineHost.QuitRequested);
 
-		EngineHost.Pause(true);
+		GameRun.Play("pause");
 		EditServer("\"ClockOffsetSeconds\":0", "\"ClockOffsetSeconds\":600");
-		EngineHost.Pause(false);
-		GameRun.Play("frames 5");
+		GameRun.Play("resume\nframes 5");
 		Assert.True(EngineHost.QuitRequested);
 	}
 }

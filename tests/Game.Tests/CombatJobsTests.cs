@@ -120,14 +120,9 @@ public class CombatJobsTests
 		Assert.NotNull(GameObject.Find("GlobalMap/District02").GetComponentInChildren<DistrictStatus>());
 		Assert.Null(GameObject.Find("GlobalMap/District03").GetComponentInChildren<DistrictStatus>());
 
-		MenuButtonsController menu = (MenuButtonsController)Object.FindObjectOfType(typeof(MenuButtonsController));
-		UIManager.Tap(menu.buttonsSpecialMap[0].button);
-		GameRun.Play("frames 10");
+		GameRun.Play("tap buttonSpecialMapPrefab/button\nframes 10");
 		Assert.Equal("PopupSpecialMap", WindowManager.instance.GetCurWindow().name);
-		Input.PressKey(KeyCode.Escape);
-		GameRun.Play("frames 5");
-		UIManager.Tap(menu.buttonsSpecialMap[1].button);
-		GameRun.Play("frames 10");
+		GameRun.Play("key Escape\nframes 5\ntap buttonSpecialMapPrefab/button#2\nframes 10");
 		Assert.Equal("PopupSpecialEvoMap", WindowManager.instance.GetCurWindow().name);
 		GameRun.Play("tap PopupSpecialEvoMap/buttonClose\nframes 10\ntap District03\nframes 10");
 		Assert.Null(WindowManager.instance.GetCurWindow());

@@ -6,13 +6,13 @@ using Zenmetor.Localization;
 
 public class MenuJobsTests
 {
-	static string Window()
+	internal static string Window()
 	{
 		GameObject w = WindowManager.instance.GetCurWindow();
 		return w == null ? null : w.name;
 	}
 
-	static string Run(string script)
+	internal static string Run(string script)
 	{
 		TextWriter stdout = Console.Out;
 		StringWriter log = new StringWriter();
@@ -28,7 +28,7 @@ public class MenuJobsTests
 		return log.ToString();
 	}
 
-	static string PlayerPastTutorial(string script)
+	internal static string PlayerPastTutorial(string script)
 	{
 		string dir = GameRun.NewPlayer();
 		GameRun.Start("frames 5");
@@ -40,8 +40,7 @@ public class MenuJobsTests
 
 	static void Back()
 	{
-		Input.PressKey(KeyCode.Escape);
-		GameRun.Play("frames 5");
+		GameRun.Play("key Escape\nframes 5");
 	}
 
 	[Fact]
@@ -74,12 +73,12 @@ public class MenuJobsTests
 	{
 		string dir = PlayerPastTutorial("tap buttonStuff/button\nframes 5");
 		Assert.Equal(1f, SoundUtils.SfxVolume);
-		GameRun.Play("tap buttonSFX\ntap buttonMusic\ntap settings/buttonPN\nframes 5\ntap buttonBack\nframes 5");
+		GameRun.Play("tap buttonSFX 0.2\ntap buttonMusic\ntap settings/buttonPN\nframes 5\ntap buttonBack\nframes 5");
 		Assert.NotEqual("PopupMore", Window());
 		Assert.True(File.Exists(Path.Combine(dir, "persistent", "Prefs.xml")));
 
 		GameRun.Start("frames 60");
-		Assert.Equal(0.5f, SoundUtils.SfxVolume);
+		Assert.Equal(0.2f, SoundUtils.SfxVolume, 3);
 		Assert.Equal(0.5f, SoundUtils.MusicVolume);
 		Assert.False(GameManager.instance.profile.pushNotificationEnable);
 	}

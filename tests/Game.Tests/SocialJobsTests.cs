@@ -21,8 +21,7 @@ public class SocialJobsTests
 		Assert.Contains("\"message\":\"invite\"", Server());
 
 		Restart(alice, "tap buttonFriends/button\nframes 5\ntap buttonTabMessages/button\nframes 5");
-		UIManager.Tap(Row("invite").button);
-		GameRun.Play("frames 2\ntap WindowMessageDescription/buttonPos\nframes 2");
+		GameRun.Play("tap ILMessage/button#2\nframes 2\ntap WindowMessageDescription/buttonPos\nframes 2");
 		UIManager.Tap(Popup().buttonRight.button.button);
 		GameRun.Play("frames 20");
 		Assert.Contains("\"friendname1\":\"ALICE\"", Server());
@@ -42,8 +41,7 @@ public class SocialJobsTests
 		GameRun.Play("frames 5");
 
 		Restart(alice, "tap buttonFriends/button\nframes 5\ntap buttonTabMessages/button\nframes 5");
-		UIManager.Tap(Row("invite").button);
-		GameRun.Play("frames 2\ntap WindowMessageDescription/buttonNeg\nframes 10");
+		GameRun.Play("tap ILMessage/button#2\nframes 2\ntap WindowMessageDescription/buttonNeg\nframes 10");
 		Assert.DoesNotContain("\"message\":\"invite\"", Server());
 		Assert.DoesNotContain("friendname1", Server());
 		Assert.Null(Row("invite"));
@@ -68,8 +66,7 @@ public class SocialJobsTests
 		SpriteText badge = ((PopupFriends)UnityEngine.Object.FindObjectOfType(typeof(PopupFriends))).buttonTabMessages.notificator.textValue;
 		int unread = GameSpyObject.Instance.MessageManager.GetNumberOfUnreadMessages();
 		Assert.Equal(unread.ToString(), badge.Text);
-		UIManager.Tap(Row("gift").button);
-		GameRun.Play("frames 5");
+		GameRun.Play("tap ILMessage/button#2\nframes 5");
 		Assert.Equal((unread - 1).ToString(), badge.Text);
 		Assert.Contains("\"acknowledged\":\"true\"", Server());
 		GameRun.Play("tap WindowMessageDescription/buttonPos\nframes 10");
@@ -130,8 +127,7 @@ public class SocialJobsTests
 		ILLBRecord[] rows = (ILLBRecord[])UnityEngine.Object.FindObjectsOfType(typeof(ILLBRecord));
 		Assert.Equal(new string[] { "1. BOB", "2. ALICE" }, Array.ConvertAll(rows, r => r.textName.Text));
 		Assert.Equal("3", rows[1].textScore.Text);
-		UIManager.Tap(rows[1].button);
-		GameRun.Play("frames 2");
+		GameRun.Play("tap ILLBRecord/button#2\nframes 2");
 		WindowScoreDescription score = (WindowScoreDescription)UnityEngine.Object.FindObjectOfType(typeof(WindowScoreDescription));
 		Assert.Equal("ALICE", score.textUserName.Text);
 		Assert.Equal(Zenmetor.Localization.Strings.GetStringFormat("IDS_TEXTS_LB_PLACE", 2), score.textPlace.Text);
