@@ -115,6 +115,15 @@ public static class Scenes
 		hireAnim.clip = hireAnim.GetClip("AnimHirePackContentCards");
 		hireAnim.clip.AddEvent(new AnimationEvent { functionName = "Event1", time = 0.1f });
 		PopupGangsters gangsters = Window<PopupGangsters>();
+		Under(gangsters.pvtAll, gangsters.buttonAddMoreSlots, gangsters.pvtFilterAll.transform);
+		Under(gangsters.pvtFilterAll, gangsters.buttonFilterAll, gangsters.textFilterAll);
+		Under(gangsters.tcCardNumber.gameObject, gangsters.textCardLabel, gangsters.textCardValue);
+		Under(gangsters.pvtHand, gangsters.buttonClearHand, gangsters.textTotalCost);
+		Under(gangsters.pvtFilter, gangsters.buttonFilter, gangsters.textFilter);
+		Under(gangsters.pvtSell, gangsters.textSellPrice);
+		Under(gangsters.pvtTrain, gangsters.textLevel, gangsters.textXP, gangsters.textXPRequired, gangsters.textXPGain, gangsters.barXP);
+		Under(gangsters.pvtEvolve, gangsters.pvtEvolveAnim, gangsters.textEvolveResult, gangsters.imageArrow);
+		Under(gangsters.pvtContent, gangsters.scrollListAll, gangsters.pvtAll.transform, gangsters.tcCardNumber, gangsters.scrollListDeck, gangsters.pvtHand.transform, gangsters.pvtCrewHeader.transform, gangsters.pvtLeaderHeader.transform, gangsters.scrollList, gangsters.pvtFilter.transform, gangsters.buttonAction, gangsters.buttonDeselect, gangsters.pvtSell.transform, gangsters.textSelectGangster, gangsters.pvtTrain.transform, gangsters.pvtCard, gangsters.pvtEvolve.transform, gangsters.pvtCardRes);
 		foreach (PageScrollList list in new PageScrollList[] { gangsters.scrollList, gangsters.scrollListDeck })
 			list._itemPrefab = Blank<CardGangsterView>().gameObject;
 		MultiPrefabsController gangRow = (MultiPrefabsController)Resources.Load("Prefabs/GangRow/MultiPrefabsController", typeof(MultiPrefabsController));

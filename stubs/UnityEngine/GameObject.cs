@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.GameObject (Unity engine): a named, tagged object holding components and a place in the transform hierarchy.
+// Stand-in for UnityEngine.GameObject (Unity engine): a named, tagged object holding components and a place in the transform hierarchy;
+// as in Unity 3, whose API the game uses (active, SetActiveRecursively), an object's own active flag decides, not its parents'.
 using System;
 using System.Collections.Generic;
 
@@ -39,14 +40,9 @@ namespace UnityEngine
 			EngineHost.SetActive(this, state, true);
 		}
 
-		internal bool ActiveChain
-		{
-			get { return activeSelf && (_transform.parentT == null || _transform.parentT.go.ActiveChain); }
-		}
-
 		internal bool ActiveInHierarchy
 		{
-			get { return !destroyed && !isAsset && ActiveChain; }
+			get { return !destroyed && !isAsset && activeSelf; }
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -96,7 +92,7 @@ namespace UnityEngine
 
 		static void CollectInChildren<T>(GameObject go, List<T> found)
 		{
-			if (!go.ActiveChain)
+			if (!go.activeSelf)
 				return;
 			foreach (Component c in go.components)
 			{

@@ -12,7 +12,7 @@ public class GangJobsTests
 		string[] ids = Player("TierGangster02@3", "TierGangster07");
 		PlayerProfile profile = GameManager.instance.profile;
 		GameRun.Play("tap buttonTabAll/button\nframes 5");
-		Assert.Equal(profile.gangstersInventory.limit, GameObject.Find("PopupGangsters/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
+		Assert.Equal(profile.gangstersInventory.limit, GameObject.Find("PopupGangsters/pvtContent/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
 		Assert.Equal(profile.gangstersInventory.Count, Listed("scrollListAll").Length);
 		Assert.True(Sorted(g => g.level));
 		GameRun.Play("tap buttonFilterAll\nframes 5");
@@ -152,6 +152,7 @@ public class GangJobsTests
 		PlayerProfile profile = GameManager.instance.profile;
 		int soft = profile.money.ToMoney().soft;
 		GameRun.Play("tap buttonTabSell/button\nframes 5");
+		Assert.Contains("no such command or control", MenuJobsTests.Run("tap buttonClearHand"));
 		Card("scrollList", ids[0]);
 		Card("scrollList", ids[1]);
 		GameRun.Play("tap buttonAction\nframes 5\ntap PopupSimple/buttonLeft\nframes 5");
@@ -174,7 +175,7 @@ public class GangJobsTests
 		GameRun.Play("tap buttonAddMoreSlots\nframes 5\ntap PopupSimple/button\nframes 90");
 		Assert.Equal(limit + 5, profile.gangstersInventory.limit);
 		Assert.Equal(hard - 20, profile.money.ToMoney().hard);
-		Assert.Equal(limit + 5, GameObject.Find("PopupGangsters/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
+		Assert.Equal(limit + 5, GameObject.Find("PopupGangsters/pvtContent/scrollListAll").GetComponentsInChildren<CardGangsterView>().Length);
 
 		GameRun.Play("tap buttonAddMoreSlots\nframes 5\ntap PopupSimple/button\nframes 5");
 		Assert.Equal(limit + 5, profile.gangstersInventory.limit);
@@ -235,7 +236,7 @@ public class GangJobsTests
 	static string[] Listed(string list)
 	{
 		List<string> ids = new List<string>();
-		foreach (CardGangsterView view in GameObject.Find("PopupGangsters/" + list).GetComponentsInChildren<CardGangsterView>())
+		foreach (CardGangsterView view in GameObject.Find("PopupGangsters/pvtContent/" + list).GetComponentsInChildren<CardGangsterView>())
 		{
 			if (view.card != null)
 				ids.Add(view.card.id);
@@ -245,7 +246,7 @@ public class GangJobsTests
 
 	static void Card(string list, string id)
 	{
-		foreach (CardGangsterView view in GameObject.Find("PopupGangsters/" + list).GetComponentsInChildren<CardGangsterView>())
+		foreach (CardGangsterView view in GameObject.Find("PopupGangsters/pvtContent/" + list).GetComponentsInChildren<CardGangsterView>())
 		{
 			if (view.card != null && view.card.id == id)
 				UIManager.Tap(view.buttonSelection.button);

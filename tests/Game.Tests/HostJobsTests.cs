@@ -31,12 +31,12 @@ public class HostJobsTests
 	{
 		MenuJobsTests.PlayerPastTutorial("hold scrollListDeck/mover/CardGangsterView0/buttonSelection/button\nframes 5");
 		Assert.Equal("PopupGangsterInfoBig", MenuJobsTests.Window());
-		foreach (string tab in new string[] { "Train", "Evolve", "Sell" })
+		foreach (string tab in new string[] { "Train/button\nframes 5\nhold scrollListAll/mover/MultiPrefabsController", "Evolve/button\nframes 5\nhold scrollListAll/mover/MultiPrefabsController", "Sell/button\nframes 5\nhold scrollList/mover" })
 		{
-			GameRun.Play("key Escape\nframes 5\ntap buttonTab" + tab + "/button\nframes 5\nhold scrollListAll/mover/MultiPrefabsController/CardGangsterView0/buttonSelection/button\nframes 5");
+			GameRun.Play("key Escape\nframes 5\ntap buttonTab" + tab + "/CardGangsterView0/buttonSelection/button\nframes 5");
 			Assert.Equal("PopupGangsterInfoBig", MenuJobsTests.Window());
 		}
-		GameRun.Play("key Escape\nframes 5\ntap scrollListAll/mover/MultiPrefabsController/CardGangsterView0/buttonSelection/button\nframes 5");
+		GameRun.Play("key Escape\nframes 5\ntap scrollList/mover/CardGangsterView0/buttonSelection/button\nframes 5");
 		Assert.Equal("PopupGangsters", MenuJobsTests.Window());
 	}
 
