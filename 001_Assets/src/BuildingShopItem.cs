@@ -24,9 +24,4 @@ public class BuildingShopItem : ShopConfigItem
 		Override(item);
 		return item;
 	}
-
-	public override string GetDescription()
-	{
-		return base.GetDescription() + " captureOrder = " + captureOrder + " parameters = " + parameters;
-	}
 }

@@ -1,4 +1,4 @@
-// Part of the local GameSpy stand-in server: the Sake filter language the game sends (column OP value with = != <> < > <= >= like, and/or/not, parentheses; values compared by the column's type, a missing date matching nothing).
+// Part of the local GameSpy stand-in server: the Sake filter language the game sends (column OP value with = != <> < > <= >= like, and/or, parentheses; values compared by the column's type, a missing date matching nothing).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -137,11 +137,6 @@ namespace Gamespy
 				if (!Accept(")"))
 					throw new FormatException("missing )");
 				return inner;
-			}
-			if (Accept("not"))
-			{
-				Func<Dictionary<string, string>, bool> inner = Factor();
-				return row => !inner(row);
 			}
 			return Comparison();
 		}

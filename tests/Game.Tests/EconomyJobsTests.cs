@@ -132,7 +132,7 @@ public class EconomyJobsTests
 		StringWriter log = Player("\ntap buttonStore/button\nframes 5");
 		CurrencyStoreFrontItem tile = UnityEngine.Object.FindObjectOfType(typeof(CurrencyStoreFrontItem)) as CurrencyStoreFrontItem;
 		Assert.False(tile.buyButton.gameObject.active);
-		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.btg2.hc02");
+		AAds.PlayHaven.RaiseShouldMakePurchase("com.zenmetor.btg2.hc02");
 		GameRun.Play("frames 5");
 		Assert.Equal("The purchase failed.", Shown());
 		Assert.Equal(20, Cash.hard);
@@ -179,7 +179,7 @@ public class EconomyJobsTests
 		Assert.Equal(34, Cash.hard);
 		Assert.Equal("You earned 2 gold.", Shown());
 		Assert.Equal(34, (int)Saved()["CurrentHardCurrency"]);
-		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.tapjoy");
+		AAds.PlayHaven.RaiseShouldMakePurchase("com.zenmetor.tapjoy");
 		Assert.Contains("HC_EARNED [Source, VideoAd, Amount, 3", log.ToString());
 		Assert.Contains("resolution buy for 1 x com.zenmetor.tapjoy", log.ToString());
 	}

@@ -1,8 +1,7 @@
-// Stand-in for Logging.IFormatter (the Logging library): turns a record into a line.
+// Stand-in for Logging.IFormatter (the Logging library): what turns a handler's records into lines.
 namespace Logging
 {
 	public interface IFormatter
 	{
-		string Format(string message);
 	}
 }

@@ -1,25 +1,21 @@
-// Stand-in for Logging.LoggerSingleton<T> (the Logging library): one named logger per type T with its level,
-// handlers and propagation flag.
+// Stand-in for Logging.LoggerSingleton<T> (the Logging library): one logger per type T with its handlers and
+// propagation flag; its name and level are taken and not kept.
 using System.Collections.Generic;
 
 namespace Logging
 {
 	public class LoggerSingleton<T>
 	{
-		private static string loggerName = typeof(T).Name;
-		private static int level;
 		private static readonly List<IHandler> handlers = new List<IHandler>();
 
 		public static bool Propagate = true;
 
 		public static void SetLoggerName(string name)
 		{
-			loggerName = name;
 		}
 
 		public static void SetLevel(int value)
 		{
-			level = value;
 		}
 
 		public static int GetHandlerCount()

@@ -1,5 +1,6 @@
 // Stand-in for Zenmetor.Plugins.AAds.AAds (the maker's ads plug-in: PlayHaven, ChartBoost): no ad network on this
-// device; PlayHaven resolutions are written to the log.
+// device, so PlayHaven has no content for any placement, and asks the game for no purchase unless a test raises one
+// (RaiseShouldMakePurchase); resolutions are written to the log.
 using UnityEngine;
 
 namespace Zenmetor.Plugins.AAds
@@ -12,8 +13,21 @@ namespace Zenmetor.Plugins.AAds
 
 		public static class PlayHaven
 		{
+			private static string listener;
+
 			public static void Init(string objectName)
 			{
+				listener = objectName;
+			}
+
+			public static void ContentRequest(string placement, bool showsOverlayImmediately)
+			{
+				Debug.Log("AAds.PlayHaven: no content for placement " + placement);
+			}
+
+			public static void RaiseShouldMakePurchase(string sku)
+			{
+				GameObject.Find(listener).SendMessage("onPlayHavenShouldMakePurchase", sku);
 			}
 
 			public static void ReportResolution(string sku, int quantity, string resolution)

@@ -1,5 +1,5 @@
 // Stand-in for Zenmetor.Plugins.AAds.SessionMFacade (the maker's SessionM rewards plug-in): not supported on this
-// device; no user info unless a test raises a change (RaiseUserInfoChanged); actions are written to the log.
+// device, so no user info and no change of it; actions are written to the log.
 using System;
 
 namespace Zenmetor.Plugins.AAds
@@ -7,14 +7,6 @@ namespace Zenmetor.Plugins.AAds
 	public static class SessionMFacade
 	{
 		public static event EventHandler<SessionMUserInfoChangedEventArgs> UserInfoChanged;
-
-		public static void RaiseUserInfoChanged(SessionMUserInfoChangedEventArgs e)
-		{
-			if (UserInfoChanged != null)
-			{
-				UserInfoChanged(null, e);
-			}
-		}
 
 		public static bool AutoPresentModeEnabled { get; set; }
 

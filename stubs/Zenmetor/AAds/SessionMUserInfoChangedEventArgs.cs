@@ -6,10 +6,5 @@ namespace Zenmetor.Plugins.AAds
 	public class SessionMUserInfoChangedEventArgs : EventArgs
 	{
 		public readonly SessionM.UserInfo UserInfo;
-
-		public SessionMUserInfoChangedEventArgs(SessionM.UserInfo userInfo)
-		{
-			UserInfo = userInfo;
-		}
 	}
 }

@@ -1,56 +1,28 @@
-using System.Collections.Generic;
+using Zenmetor.Plugins.AAds;
 
 public class PlayHavenHelper
 {
     private const string FAIL_MISSION_PREFIX = "fail_mission_";
 
-    private List<string[]> _placements = new List<string[]>();
-    private bool _active;
     private bool _missionFailed;
     private bool _socialPointsMaxReported;
     private string _leaderColor;
 
     public void Init()
     {
-        _active = true;
     }
 
     public void Destroy()
     {
-        _active = false;
-        _placements.Clear();
     }
 
     public void Update()
     {
-        if (_active && _placements.Count > 0)
-        {
-            string[] placement = _placements[0];
-            _placements.RemoveAt(0);
-            RequestContent(placement[0]);
-        }
-    }
-
-    private void RequestContent(string placement)
-    {
-        Helpers.LogToConsoleAndFileAsDev("PlayHaven: no content for placement " + placement);
     }
 
     public void AddPlacement(string[] placement)
     {
-        if (placement.Length > 1 && placement[1] == "true")
-        {
-            RequestContent(placement[0]);
-            return;
-        }
-        foreach (string[] queued in _placements)
-        {
-            if (queued[0] == placement[0])
-            {
-                return;
-            }
-        }
-        _placements.Add(placement);
+        AAds.PlayHaven.ContentRequest(placement[0], placement[1] == "true");
     }
 
     private void AddPlacement(string placement)
@@ -100,7 +72,6 @@ public class PlayHavenHelper
 
     public void OnPurchaseCard()
     {
-        AddPlacement("elite_card_purchased");
     }
 
     public void OnEvolveCard()
