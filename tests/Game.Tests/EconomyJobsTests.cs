@@ -139,7 +139,7 @@ public class EconomyJobsTests
 		Assert.Null(GameObject.Find("buyButton"));
 		GameRun.Play("tap tapjoyButton\nframes 5");
 		Assert.Equal("PopupFreeGold", Shown());
-		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.btg2.hc02");
+		AAds.PlayHaven.RaiseShouldMakePurchase("com.zenmetor.btg2.hc02");
 		GameRun.Play("frames 5");
 		Assert.Equal("The purchase failed.", Shown());
 		Assert.Equal(20, Cash.hard);
@@ -190,7 +190,7 @@ public class EconomyJobsTests
 		Assert.Equal(34, Cash.hard);
 		Assert.Equal("You earned 2 gold.", Shown());
 		Assert.Equal(34, (int)Saved()["CurrentHardCurrency"]);
-		GameManager.instance.SendMessage("onPlayHavenShouldMakePurchase", "com.zenmetor.tapjoy");
+		AAds.PlayHaven.RaiseShouldMakePurchase("com.zenmetor.tapjoy");
 		Assert.Contains("HC_EARNED [Source, VideoAd, Amount, 3", log.ToString());
 		Assert.Contains("resolution buy for 1 x com.zenmetor.tapjoy", log.ToString());
 	}
