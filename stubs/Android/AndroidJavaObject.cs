@@ -32,11 +32,6 @@ namespace UnityEngine
 			return JavaClasses.Convert<T>(JavaClasses.Invoke(javaClass, instance, methodName, args));
 		}
 
-		public void CallStatic(string methodName, params object[] args)
-		{
-			JavaClasses.Invoke(javaClass, null, methodName, args);
-		}
-
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
 			return JavaClasses.Convert<T>(JavaClasses.Invoke(javaClass, null, methodName, args));

@@ -4,9 +4,4 @@ using UnityEngine;
 public interface ISpriteAggregator
 {
 	GameObject gameObject { get; }
-	void Aggregate(PathFromGUIDDelegate guid2Path, LoadAssetDelegate load, GUIDFromPathDelegate path2Guid);
-	Texture2D[] SourceTextures { get; }
-	CSpriteFrame[] SpriteFrames { get; }
-	Material GetPackedMaterial(out string errString);
-	bool DoNotTrimImages { get; set; }
 }

@@ -4,8 +4,4 @@ using UnityEngine;
 public interface ISpritePackable
 {
 	GameObject gameObject { get; }
-	TextureAnim[] States { get; set; }
-	Color Color { get; set; }
-	bool SupportsArbitraryAnimations { get; }
-	SpriteRoot.ANCHOR_METHOD Anchor { get; }
 }

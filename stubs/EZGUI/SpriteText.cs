@@ -1,6 +1,6 @@
 // Stand-in for EZ GUI's SpriteText (EZ GUI): keeps text, colour, size, alignment, anchor and hidden state and lays the
 // text out with fixed-advance glyphs (half the character size wide, colour tags not counted, word-wrapped at
-// maxWidth). UpdateMesh builds one quad per glyph; nothing is drawn.
+// maxWidth); nothing is drawn.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -38,16 +38,11 @@ public class SpriteText : MonoBehaviour
 	public Color color = Color.white;
 	string text = "";
 	bool hidden;
-	Mesh mesh;
 
 	public string Text
 	{
 		get { return text; }
-		set
-		{
-			text = value == null ? "" : value;
-			Refresh();
-		}
+		set { text = value == null ? "" : value; }
 	}
 
 	public Color Color
@@ -84,7 +79,6 @@ public class SpriteText : MonoBehaviour
 
 	protected virtual void Awake()
 	{
-		mesh = null;
 		if (GetComponent<MeshFilter>() == null)
 			gameObject.AddComponent<MeshFilter>();
 		if (GetComponent<MeshRenderer>() == null)
@@ -99,19 +93,16 @@ public class SpriteText : MonoBehaviour
 	public void SetColor(Color c)
 	{
 		color = c;
-		Refresh();
 	}
 
 	public void SetAlignment(Alignment_Type a)
 	{
 		alignment = a;
-		Refresh();
 	}
 
 	public void SetCharacterSize(float size)
 	{
 		characterSize = size;
-		Refresh();
 	}
 
 	public void Hide(bool state)
@@ -129,44 +120,6 @@ public class SpriteText : MonoBehaviour
 
 	public void UpdateMesh()
 	{
-		MeshFilter mf = GetComponent<MeshFilter>();
-		if (mf == null)
-			mf = gameObject.AddComponent<MeshFilter>();
-		if (mesh == null)
-			mesh = new Mesh();
-		mf.sharedMesh = mesh;
-		List<Vector3> verts = new List<Vector3>();
-		List<int> tris = new List<int>();
-		Vector3 origin = TopLeft();
-		float total = TotalWidth, adv = characterSize * Advance, y = origin.y;
-		foreach (string line in Lines())
-		{
-			string visible = ColorTag.Replace(line, "");
-			float x = origin.x + (alignment == Alignment_Type.Left ? 0f : (total - GetWidth(line)) * (alignment == Alignment_Type.Center ? 0.5f : 1f));
-			for (int i = 0; i < visible.Length; i++, x += adv)
-			{
-				int v = verts.Count;
-				verts.Add(new Vector3(x, y, 0f));
-				verts.Add(new Vector3(x + adv, y, 0f));
-				verts.Add(new Vector3(x, y - characterSize, 0f));
-				verts.Add(new Vector3(x + adv, y - characterSize, 0f));
-				tris.AddRange(new int[] { v, v + 1, v + 2, v + 2, v + 1, v + 3 });
-			}
-			y -= characterSize * LineSpacing;
-		}
-		Color[] colors = new Color[verts.Count];
-		for (int i = 0; i < colors.Length; i++)
-			colors[i] = color;
-		mesh.Clear();
-		mesh.vertices = verts.ToArray();
-		mesh.colors = colors;
-		mesh.triangles = tris.ToArray();
-	}
-
-	void Refresh()
-	{
-		if (mesh != null)
-			UpdateMesh();
 	}
 
 	List<string> Lines()

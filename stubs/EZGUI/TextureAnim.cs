@@ -12,18 +12,5 @@ public class TextureAnim
 
 	public void Allocate()
 	{
-		if (framePaths == null)
-			framePaths = new string[0];
-		if (frameGUIDs == null)
-			frameGUIDs = new string[0];
-		if (spriteFrames == null)
-			spriteFrames = new CSpriteFrame[0];
-		int n = spriteFrames.Length;
-		if (n < frameGUIDs.Length)
-		{
-			System.Array.Resize(ref spriteFrames, frameGUIDs.Length);
-			for (int i = n; i < spriteFrames.Length; i++)
-				spriteFrames[i] = new CSpriteFrame();
-		}
 	}
 }

@@ -143,8 +143,5 @@ namespace UnityEngine
 		}
 
 		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
-
-		public override bool Equals(object other) { return other is Matrix4x4 && this == (Matrix4x4)other; }
-		public override int GetHashCode() { return m00.GetHashCode() ^ m11.GetHashCode() << 2 ^ m22.GetHashCode() >> 2 ^ m03.GetHashCode() ^ m13.GetHashCode() ^ m23.GetHashCode(); }
 	}
 }

@@ -63,42 +63,10 @@ namespace UnityEngine
 
 		public void SetTriangles(int[] triangles, int submesh) { _subMeshes[submesh] = (int[])triangles.Clone(); }
 
-		public int[] GetTriangleStrip(int submesh)
-		{
-			int[] t = _subMeshes[submesh];
-			List<int> strip = new List<int>();
-			for (int i = 0; i + 2 < t.Length; i += 3)
-			{
-				if (strip.Count > 0)
-				{
-					strip.Add(strip[strip.Count - 1]);
-					strip.Add(t[i]);
-					if (strip.Count % 2 == 1)
-						strip.Add(t[i]);
-				}
-				strip.Add(t[i]);
-				strip.Add(t[i + 1]);
-				strip.Add(t[i + 2]);
-			}
-			return strip.ToArray();
-		}
+		public int[] GetTriangleStrip(int submesh) { return new int[0]; }
 
 		public void SetTriangleStrip(int[] triangles, int submesh)
 		{
-			List<int> list = new List<int>();
-			for (int i = 0; i + 2 < triangles.Length; i++)
-			{
-				int a = triangles[i];
-				int b = triangles[i + 1];
-				int c = triangles[i + 2];
-				if (a == b || b == c || a == c)
-					continue;
-				if (i % 2 == 0)
-					list.AddRange(new int[] { a, b, c });
-				else
-					list.AddRange(new int[] { b, a, c });
-			}
-			_subMeshes[submesh] = list.ToArray();
 		}
 
 		public void RecalculateBounds()

@@ -3,10 +3,5 @@ namespace UnityEngine
 {
 	public class MeshRenderer : Renderer
 	{
-		internal override Mesh BoundsMesh()
-		{
-			MeshFilter filter = GetComponent<MeshFilter>();
-			return filter != null ? filter.sharedMesh : null;
-		}
 	}
 }

@@ -70,23 +70,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Bounds bounds
-		{
-			get
-			{
-				Mesh mesh = BoundsMesh();
-				if (mesh == null)
-					return new Bounds(transform.position, Vector3.zero);
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Vector3 lo = mesh.bounds.min;
-				Vector3 hi = mesh.bounds.max;
-				Bounds b = new Bounds(m.MultiplyPoint3x4(lo), Vector3.zero);
-				for (int i = 1; i < 8; i++)
-					b.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) != 0 ? hi.x : lo.x, (i & 2) != 0 ? hi.y : lo.y, (i & 4) != 0 ? hi.z : lo.z)));
-				return b;
-			}
-		}
-
-		internal virtual Mesh BoundsMesh() { return null; }
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 }

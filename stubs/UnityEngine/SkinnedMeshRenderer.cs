@@ -7,7 +7,5 @@ namespace UnityEngine
 		public Transform[] bones = new Transform[0];
 		public SkinQuality quality;
 		public bool updateWhenOffscreen;
-
-		internal override Mesh BoundsMesh() { return sharedMesh; }
 	}
 }

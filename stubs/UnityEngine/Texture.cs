@@ -4,8 +4,5 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		public FilterMode filterMode = FilterMode.Bilinear;
-
-		public virtual int width { get { return 0; } }
-		public virtual int height { get { return 0; } }
 	}
 }

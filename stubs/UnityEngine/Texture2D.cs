@@ -23,8 +23,8 @@ namespace UnityEngine
 		{
 		}
 
-		public override int width { get { return _width; } }
-		public override int height { get { return _height; } }
+		public int width { get { return _width; } }
+		public int height { get { return _height; } }
 
 		void Resize(int w, int h)
 		{

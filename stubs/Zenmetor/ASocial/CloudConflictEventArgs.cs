@@ -1,21 +1,14 @@
 // Stand-in for Zenmetor.Plugins.ASocial.CloudConflictEventArgs (the maker's Play Games plug-in): the cloud side of
-// a save conflict.
+// a save conflict; Play Games is not on this device, so none is raised.
 using System;
 
 namespace Zenmetor.Plugins.ASocial
 {
 	public class CloudConflictEventArgs : EventArgs
 	{
-		private readonly string cloudData;
-
-		public CloudConflictEventArgs(string cloudData)
-		{
-			this.cloudData = cloudData;
-		}
-
 		public string GetCloudData()
 		{
-			return cloudData;
+			return null;
 		}
 	}
 }

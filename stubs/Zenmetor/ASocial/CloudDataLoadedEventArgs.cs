@@ -1,20 +1,14 @@
-// Stand-in for Zenmetor.Plugins.ASocial.CloudDataLoadedEventArgs (the maker's Play Games plug-in): saved cloud data.
+// Stand-in for Zenmetor.Plugins.ASocial.CloudDataLoadedEventArgs (the maker's Play Games plug-in): saved cloud data;
+// Play Games is not on this device, so none is raised.
 using System;
 
 namespace Zenmetor.Plugins.ASocial
 {
 	public class CloudDataLoadedEventArgs : EventArgs
 	{
-		private readonly byte[] data;
-
-		public CloudDataLoadedEventArgs(byte[] data)
-		{
-			this.data = data;
-		}
-
 		public byte[] GetRawSaveData()
 		{
-			return data;
+			return null;
 		}
 	}
 }
