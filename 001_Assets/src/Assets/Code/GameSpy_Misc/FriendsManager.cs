@@ -634,6 +634,8 @@ public class FriendsManager
                         float timePassed = UnityEngine.Time.realtimeSinceStartup - _friendListReloadTimer;
                         if (timePassed > GameManager.instance.multiplayerConsts.FRIEND_REDOWNLOAD_TIMER)
                         {
+                            _invitedFriendListRequested = false;
+                            _invitedFriendListDownloaded = false;
                             RequestInvitedFriendsListDownload();
                             _friendListReloadTimer = UnityEngine.Time.realtimeSinceStartup;
                         }
@@ -1073,7 +1075,7 @@ public class FriendsManager
 
     private void RemoveFriendsWithoutRecords()
     {
-        if (_friendDetails.Count == 0)
+        if (_friendsFightInfo.Count == 0)
             _friends.Clear();
     }
 }
