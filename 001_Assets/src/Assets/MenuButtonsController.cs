@@ -224,6 +224,9 @@ public class MenuButtonsController : MonoHelper {
             GameManager.instance.profile.actionAddedNewGangsters -= UpdateGangButton;
             GameManager.instance.mapNotificationChanged -= UpdateMapButton;
         }
+        if (GameSpyObject.Instance != null) {
+            GameSpyObject.Instance.friendTabNotificationsChanged -= UpdateFriendsButton;
+        }
     }
     
     void OnGifting() {
