@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Gamespy.CloudStorage;
 using Gamespy.Common;
@@ -30,9 +31,9 @@ namespace Zenmetor.GameSpy
             _dataTable = new GameDataTable(account.SecurityToken,scoreTableName);
             //score data condition - ignore score generated when user participate in a tournament (special flag)
             _pvpRatingFieldName = pvpRatingFieldName;
-            _filter = string.Format("{0}<'{1}'", "last_tourn_fight", DateTime.Parse(tournFinishDateString));
-            _fieldNames = new[] {RECORD_ID_FIELD, "pvp_rating"};
-            _sort = "pvp_rating desc";
+            _filter = string.Format(CultureInfo.InvariantCulture, "{0}<'{1}'", "last_tourn_fight", DateTime.Parse(tournFinishDateString, CultureInfo.InvariantCulture));
+            _fieldNames = new[] {RECORD_ID_FIELD, _pvpRatingFieldName};
+            _sort = _pvpRatingFieldName + " desc";
             _page = page;
         }
 
