@@ -142,7 +142,7 @@ public class CombatDeckCreator : IFillableFromTable
 
             for (int j = 0; j < splitedGangsters.Length; j++)
             {
-                int index = fixedWave ? j : UnityEngine.Random.Range(0, _poolGangsters.Length);
+                int index = fixedWave ? Math.Min(j, _poolGangsters.Length - 1) : UnityEngine.Random.Range(0, _poolGangsters.Length);
                 splitedGangsters[j] = _poolGangsters[index];
             }
 
@@ -162,7 +162,7 @@ public class CombatDeckCreator : IFillableFromTable
 
         bool  elitedGeneration  = gangsters.Count / (float) waves < 2;
 
-        while (!_successGeneration && traysLeft-- > 0)
+        while (!_successGeneration && traysLeft-- > 0 && gangsters.Count <= waves * CombatSpawner.gangstersNumber)
         {
             var distribution = new List<string>[waves];
             var levels       = new List<int>[waves];
@@ -403,8 +403,8 @@ public class CombatDeckCreator : IFillableFromTable
         float sum = 0;
         for (int i = 0; i < splittedGangsters.Count; i++)
         {
-            splittedGangsters[i] = splittedGangsters[i].Split('(')[0];
-            string s = GetParam2(splittedGangsters[i]);
+            string name = splittedGangsters[i].Split('(')[0];
+            string s = GetParam2(name);
             chances[i] = s == string.Empty ? 0 : float.Parse(s);
 
             sum += chances[i];
