@@ -49,7 +49,7 @@ public class PageLeaderboards : ExpandedListController
 			RefreshScrollList();
 		}
 
-		if (GameSpyObject.Instance.LeaderboardManager.IsRefreshing(_type))
+		if (GameSpyObject.Instance != null && GameSpyObject.Instance.LeaderboardManager.IsRefreshing(_type))
 		{
 			_scores = null;
 			scrollList.FreeItems();
