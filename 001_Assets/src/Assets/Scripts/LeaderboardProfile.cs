@@ -194,7 +194,9 @@ public class LeaderboardProfile {
         }
 
         Score currentEventScore = _lbScores.Find(x => x.ScoreType.IsIdentical(GameManager.instance.pveEvent.GetCurrentEvent()));
-        currentEventScore.ScoreValue = 0;
+        if (currentEventScore != null) {
+            currentEventScore.ScoreValue = 0;
+        }
     }
 
     public bool EligibleForEventReward() {
@@ -463,7 +465,7 @@ public class LeaderboardProfile {
                 break;
 
             case NewScoreAction.SUBSTITUTE_IF_HIGHER:
-                if (CompareValue(score, scoreValue) > 0) {
+                if (CompareValue(score, scoreValue) < 0) {
                     score.ScoreValue = scoreValue;
                 }
                 break;
