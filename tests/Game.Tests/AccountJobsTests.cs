@@ -222,6 +222,13 @@ public class AccountJobsTests
 		Assert.Empty(ANotificationManager.ScheduledNotifications);
 		Assert.False(EngineHost.QuitRequested);
 
+		GameRun.Play("tap buttonFight/button\nframes 1\npause");
+		Assert.True(GameManager.instance.sceneManager.AreScenesLoadingOrFadeIn());
+		Assert.NotEmpty(ANotificationManager.ScheduledNotifications);
+		GameRun.Play("resume");
+		Assert.Empty(ANotificationManager.ScheduledNotifications);
+		GameRun.Play("frames 60");
+
 		GameRun.Play("pause");
 		EditServer("\"ClockOffsetSeconds\":0", "\"ClockOffsetSeconds\":600");
 		GameRun.Play("resume\nframes 5");

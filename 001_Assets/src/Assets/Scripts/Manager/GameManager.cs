@@ -830,6 +830,10 @@ public class GameManager : MonoBehaviour
                         GameSpyObject.Instance.GSTime.RequestTimeNeedReset();
                         timeRequestBlock = WindowManager.instance.ShowWindow<PopupTimeRequestBlock>(WindowList.PopupTimeRequestBlock);
                     }
+                    else
+                    {
+                        Resume();
+                    }
 
                     if (!Tutorial.Completed() && !instance.sceneManager.AreScenesLoadingOrFadeIn() && !isGWalletWindowUp)
                     {
@@ -847,6 +851,10 @@ public class GameManager : MonoBehaviour
                             });
                         WindowManager.instance.SetZ(CombatGUI.aboveAllDistance);
                     }
+                }
+                else if (timeRequestBlock == null)
+                {
+                    Resume();
                 }
             }
             else
