@@ -63,10 +63,10 @@ public class PlayerConfig
             _criticalAttackChanceFactor = stats.CriticalAttackChanceFactor;
             _xpBonusFactor = stats.XpBonusFactor;
             _softCurrencyBonusFactor = stats.SoftCurrencyBonusFactor;
-            _staminaDrainBuff = 1.0f;
-            _baseStaminaDrainBuff = 1.0f;
-            _staminaRegenerationBuff = 1.0f;
-            _baseStaminaRegenerationBuff = 1.0f;
+            _staminaDrainBuff = stats.StaminaDrainBuff;
+            _baseStaminaDrainBuff = stats.BaseStaminaDrainBuff;
+            _staminaRegenerationBuff = stats.StaminaRegenerationBuff;
+            _baseStaminaRegenerationBuff = stats.BaseStaminaRegenerationBuff;
         }
 
         public float Hp { 
