@@ -99,7 +99,7 @@ public class PageInviteFriend : MonoHelper
     public void SendInvite() {
         if (GameSpyObject.Instance.FriendsManager.MaxNumberOfFriendsReached( GameManager.instance.profile.level )) {
             PopupSimple popup = WindowManager.instance.ShowSimplePopup();
-            popup.Init(null, String.Format(Strings.GetString("IDS_TEXTS_FRIENDS_LIMIT_REACHED"), _userToInvite.uniqueNick), Strings.GetString("IDS_TEXTS_BTN_OK"), null);
+            popup.Init(null, String.Format(Strings.GetString("IDS_TEXTS_FRIENDS_LIMIT_REACHED"), _userToInvite != null ? _userToInvite.uniqueNick : string.Empty), Strings.GetString("IDS_TEXTS_BTN_OK"), null);
             _inviteState = InviteState.STATE_SHOW_FORM;
         }
         else if (_userToInvite != null ) {
