@@ -190,7 +190,7 @@ public class WeaponVisual : CombatMonoBehaviourVisual {
 			if (_actionWeaponSound != string.Empty) PlaySound(_actionWeaponSound);
 		}
 		
-		_actionModelTrail.renderer.enabled = false;
+		if (_actionModelTrail) _actionModelTrail.renderer.enabled = false;
 		
 		OnHideModels();
 	}
