@@ -160,6 +160,7 @@ public class MessageManager {
 								}
 							}
 						}
+						_messagesToDelete.Sort(new MessageComparerByRecordId());
 						for(int i = 0; i < _messages.Count; ++i) {
 							int a = _messagesToDelete.BinarySearch(_messages[i], new MessageComparerByRecordId());
 							if(a >= 0) {
@@ -490,7 +491,7 @@ public class MessageManager {
    
 		for(int i = 0; i < mm.Length; ++i) {
 			if(mm[i].recordId >= 0) {// do not try to mark messages that are not downloaded from backend(not recordId=-1)
-				int t = _messages.BinarySearch(mm[i], new MessageComparerByRecordId());
+				int t = _messages.FindIndex(x => x.recordId == mm[i].recordId);
 				if(t >= 0 && !_messages[t].isRead) {
 					_messages[t].isRead = true;
 					_messagesToMarkAsRead.Add(mm[i]);
