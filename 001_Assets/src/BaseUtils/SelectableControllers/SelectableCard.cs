@@ -20,7 +20,7 @@ public class SelectableCard
 	{
 		this.card = card;
 		selected = false;
-		this.blendColor = COLOR_CARD_INACTIVE;
+		this.blendColor = blendColor;
 		this.colored = true;
 		this.addInfo = addInfo;
     }
