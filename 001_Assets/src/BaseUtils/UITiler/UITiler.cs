@@ -43,6 +43,10 @@ public class UITiler : MonoBehaviour {
 
 	private void CalculateSize()
 	{
+		if (renderCamera == null)
+		{
+			return;
+		}
 		width = renderCameraAspect * renderCamera.orthographicSize;
 		width -= offsetX + transform.position.x;
 		height = renderCamera.orthographicSize;
