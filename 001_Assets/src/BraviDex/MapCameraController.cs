@@ -285,37 +285,39 @@ public class MapCameraController : MonoBehaviour
 			Touch touch = Input.GetTouch(i);
 			if (touch.phase == TouchPhase.Began)
 			{
-	            if (_touches1ID == -1 && i != _touches2ID)
+	            if (_touches1ID == -1 && touch.fingerId != _touches2ID)
 				{
-	                _touches1ID = i;
-	                previousPosition1 = Input.GetTouch(_touches1ID).position;
+	                _touches1ID = touch.fingerId;
+	                previousPosition1 = touch.position;
 	                previousDelta1 = Vector3.zero;
 	            }
-				else if (_touches2ID == -1 && i != _touches1ID)
+				else if (_touches2ID == -1 && touch.fingerId != _touches1ID)
 				{
-	                _touches2ID = i;
-	                previousPosition2 = Input.GetTouch(_touches2ID).position;
+	                _touches2ID = touch.fingerId;
+	                previousPosition2 = touch.position;
 	                previousDelta2 = Vector3.zero;
 	            }
 			}
 			
-			if (touch.phase == TouchPhase.Ended)
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 			{
-				if (i == _touches1ID)
+				if (touch.fingerId == _touches1ID)
 				{
 					_touches1ID = -1;
 				}
 				
-				if (i == _touches2ID)
+				if (touch.fingerId == _touches2ID)
 				{
 					_touches2ID = -1;
 				}
 			}
 
-			if (_touches1ID != -1 && _touches2ID != -1)
+			int index1 = FindTouchIndex(_touches1ID);
+			int index2 = FindTouchIndex(_touches2ID);
+			if (index1 != -1 && index2 != -1)
 			{
-	            Touch touch1 = Input.GetTouch(_touches1ID);
-	            Touch touch2 = Input.GetTouch(_touches2ID);
+	            Touch touch1 = Input.GetTouch(index1);
+	            Touch touch2 = Input.GetTouch(index2);
 
                 previousDelta1 = GetTouchDelta(touch1.position, previousPosition1, previousDelta1);
                 previousPosition1 = touch1.position;
@@ -330,6 +332,22 @@ public class MapCameraController : MonoBehaviour
 		}
 	}
 	
+	private int FindTouchIndex(int fingerId)
+	{
+		if (fingerId == -1)
+		{
+			return -1;
+		}
+		for (int j = 0; j < Input.touchCount; j++)
+		{
+			if (Input.GetTouch(j).fingerId == fingerId)
+			{
+				return j;
+			}
+		}
+		return -1;
+	}
+
 	private void UpdateZooming()
 	{
 		Utils.UpdateValueSmooth(ref _zoomingSpeed, ref _zoomDelta, ZOOMING_SLOWDOWN_SPEED);
