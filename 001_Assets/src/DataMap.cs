@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -159,7 +160,7 @@ public class DataMap : Data
 		{
 			dropChances = new float[chances.Length];
 			for (int i = 0; i < chances.Length; i++)
-				dropChances[i] = float.Parse(chances[i]);
+				dropChances[i] = float.Parse(chances[i], CultureInfo.InvariantCulture);
 		}
 		else
 		{
