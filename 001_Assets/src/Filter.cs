@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 [Serializable]
 public class FilterCategory : Chanceable
@@ -27,7 +28,7 @@ public class Filter : IEnumerable
 					if (pair.Length != 2)
 						continue;
 					filter[i].category = pair[0];
-					filter[i].chance = float.Parse(pair[1].Replace(",", "."));
+					filter[i].chance = float.Parse(pair[1].Replace(",", "."), CultureInfo.InvariantCulture);
 				}
 			}
 			else
