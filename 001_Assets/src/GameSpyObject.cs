@@ -185,9 +185,10 @@ public class GameSpyObject : MonoBehaviour
 			
 			byteTotallyChanged += GameSpyConsts.MAX_DATA_SIZE;
 		    assignedFieldNumber++;
-		    if(assignedFieldNumber > GameSpyConsts.SAVE_FIELDS.Length)
+		    if(assignedFieldNumber >= GameSpyConsts.SAVE_FIELDS.Length)
 			{
 				Helpers.LogToConsoleAndFileAsDev("Save file is too large!!!");
+				return;
 			}
 		}
 		
