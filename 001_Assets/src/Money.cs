@@ -247,14 +247,12 @@ public class Money
 
 	public static Money operator +(Money c1, Money c2)
 	{
-		c1.Add(c2);
-		return c1;
+		return new Money(c1.soft + c2.soft, c1.hard + c2.hard, c1.points + c2.points);
 	}
 
 	public static Money operator -(Money c1, Money c2)
 	{
-		c1.Spend(c2);
-		return c1;
+		return new Money(c1.soft - c2.soft, c1.hard - c2.hard, c1.points - c2.points);
 	}
 
 	public static Money operator -(Money c)
