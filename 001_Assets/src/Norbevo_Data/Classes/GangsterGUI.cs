@@ -85,7 +85,7 @@ public class GangsterGUI : MonoBehaviour
 		
 		SetIcon(gangsterCard != null ? gangsterCard.data.id : gangster.Name);
 		
-		textCounters.Text = (gangsterCard.data.counter > 0) ? gangsterCard.data.counter.ToString() :
+		textCounters.Text = (gangsterCard != null && gangsterCard.data.counter > 0) ? gangsterCard.data.counter.ToString() :
 			"!";
 		
 		_selected = false;
