@@ -125,7 +125,7 @@ public class CombatAdviser : MonoBehaviour
 			if (_finder.GetGangster(g.SceneSide, i) && _finder.GetGangster(g.SceneSide, i).SupportId != -1)
 				igns.Add(_finder.GetGangster(g.SceneSide, i));
 		int id = _finder.FindTarget(g, g.SceneSide, igns, _advices.Contains("Weakest") ? "lowestHP" : "highestDamage", 0);
-		if (_advices.Contains("Weakest") && !_finder.GetGangster(g.SceneSide, id).Covered)
+		if (_advices.Contains("Weakest") && id != -1 && !_finder.GetGangster(g.SceneSide, id).Covered)
 			id = _finder.FindTarget(g, g.SceneSide, igns, "highestDamage", 0);
 		if (id != -1)
 			TryCreateBlinking(g.SceneSide, id);
