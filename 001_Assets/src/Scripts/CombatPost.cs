@@ -307,7 +307,7 @@ public class CombatPost : MonoBehaviour
 	{
 		if (p.target.g2)
 			MessageToChangeActionParam(paramName, p.target.g2.SceneSide, p.target.g2.SceneId, true, p.actionsManager, value);
-		if (p.target.side != -1)
+		else if (p.target.side != -1)
 			MessageToChangeActionParams(paramName, p.target.side, true, p.actionsManager, value);
 		else
 			MessageToChangeActionParams(paramName, true, p.actionsManager, value);
@@ -490,7 +490,8 @@ public class CombatPost : MonoBehaviour
 	/// <param name="obj">Аргумент.</param>
 	public void MessageToOpponentVisual(string message, Gangster sender, object obj)
 	{
-		MessageToVisual(message, 1 - sender.SceneSide, sender.OpponentId, obj);
+		if (sender.OpponentId != -1)
+			MessageToVisual(message, 1 - sender.SceneSide, sender.OpponentId, obj);
 	}
 
 	/// <summary>
