@@ -81,14 +81,14 @@ public class CompositeFrame : MonoBehaviour {
         }
     
         public void SetWidth(float w) {
-            float height = sprite != null ? Mathf.Abs(sprite.height) : 0;
+            float height = this.height;
             SetSize(w, height);
         }
 
         
     
         public void SetHeight(float h) {
-            float width = sprite != null ? Mathf.Abs(sprite.width) : 0;
+            float width = this.width;
             SetSize(width, h);
         }
 
