@@ -36,6 +36,7 @@ public class SlideBar
 
 	private void InputChangeValue(float part)
 	{
+		part = Mathf.Clamp(part, 0, 1);
 		SetValue(part);
 		if (changeValueDelegate != null)
 		{
