@@ -23,7 +23,7 @@ public class BaseLogger<T> : LoggerSingleton<T> where T : new()
 			oldLog = textReader.ReadToEnd();
 			textReader.Close();
 		}
-		Logging.IHandler handler = new Logging.FileHandler(logPath, FileMode.Create);
+		Logging.IHandler handler = new Logging.FileHandler(logPath, this.restoreOldLog ? FileMode.Append : FileMode.Create);
 		SimpleFormatter simpleFormatter = new SimpleFormatter();
 		simpleFormatter.MessageFormat = "{0}";
 		handler.SetFormatter(simpleFormatter);
