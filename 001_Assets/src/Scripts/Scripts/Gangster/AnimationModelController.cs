@@ -23,8 +23,13 @@ public class AnimationModelController : MonoBehaviour
 	{
 		get
 		{
-			return IsRunAnimation(name) ? 1.0f : speed;
+			return GetSpeed(_curAnimationName);
 		}
+	}
+
+	private float GetSpeed(string animationName)
+	{
+		return IsRunAnimation(animationName) ? 1.0f : speed;
 	}
 
 	public static float speed = 1.0f;
@@ -152,13 +157,13 @@ public class AnimationModelController : MonoBehaviour
 			return;
 		}
 
-		duration = _anims[name].length / Speed;
+		duration = _anims[name].length / GetSpeed(name);
 		_anims[name].time = 0f;
 		_anims[name].wrapMode = WrapMode.Once;
 		_anims[name].weight = 1f;
 		_anims[name].blendMode = AnimationBlendMode.Additive;
 		_anims[name].layer = 1;
-		_anims[name].speed = Speed;
+		_anims[name].speed = GetSpeed(name);
 		_anims.Play(name);
 	}
 
@@ -169,7 +174,7 @@ public class AnimationModelController : MonoBehaviour
 			return 0f;
 		}
 
-		return _anims[name].length / Speed;
+		return _anims[name].length / GetSpeed(name);
 	}
 
 	public void PlayAnimation(string name, bool loop, ref float duration)
@@ -179,10 +184,10 @@ public class AnimationModelController : MonoBehaviour
 			return;
 		}
 
-		duration = _anims[name].length / Speed;
+		duration = _anims[name].length / GetSpeed(name);
 		_anims[name].wrapMode = loop ? WrapMode.Loop : WrapMode.ClampForever;
 		_anims[name].time = 0f;
-		_anims[name].speed = Speed;
+		_anims[name].speed = GetSpeed(name);
 
 		if (_curAnimationName == name)
 		{
