@@ -272,7 +272,7 @@ public class CarsController : MonoBehaviour
 					}
 				}
 			}
-			else if (other != car && car.track == other.track && Mathf.Abs(other.distancePassedWOWaited - car.distancePassedWOWaited) % car.track.totalDistance < this.carsMinInterval && (nearest == null || Mathf.Abs(other.distancePassedWOWaited - car.distancePassedWOWaited) % car.track.totalDistance < Mathf.Abs(nearest.distancePassedWOWaited - car.distancePassedWOWaited) % car.track.totalDistance))
+			else if (other != car && car.track == other.track && Mathf.Repeat(other.distancePassedWOWaited - car.distancePassedWOWaited, car.track.totalDistance) < this.carsMinInterval && (nearest == null || Mathf.Repeat(other.distancePassedWOWaited - car.distancePassedWOWaited, car.track.totalDistance) < Mathf.Repeat(nearest.distancePassedWOWaited - car.distancePassedWOWaited, car.track.totalDistance)))
 			{
 				nearest = other;
 			}
