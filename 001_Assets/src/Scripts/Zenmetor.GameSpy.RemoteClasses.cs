@@ -72,10 +72,11 @@ namespace Zenmetor.GameSpy {
                 _friendshipRecord = new Record( friendshipFields );
                 _friendshipDataTable = new GameDataTable( account.SecurityToken, friendshipTableName );
                 _stage = ResponseStage.SECURING_FRIENDSHIP;
-            } else if ( Convert.ToString( message.messageParts["message"] ) == "decline" ) {
+            } else if ( message != null && Convert.ToString( message.messageParts["message"] ) == "decline" ) {
                 if ( _sendResponce ) {
                     _stage = ResponseStage.SENDING_RESPONSE_MESSAGE;
                 } else {
+                    _stage = ResponseStage.SENDING_RESPONSE_MESSAGE;
                     return;
                 }
             }
