@@ -18,6 +18,7 @@ namespace Zenmetor.GameSpy {
         Step _step;
 
         int _recordid;
+        bool _updateAfterRetrieve;
 
         public WriteSaveDataRequest(GameSpy parent, string saveTableName, Dictionary<string,object> data):base(parent)
         {
@@ -75,6 +76,7 @@ namespace Zenmetor.GameSpy {
                             if(failureCode == "RecordLimitReached") {
                                 failureCode = null;
                                 failureDetails = null;
+                                _updateAfterRetrieve = true;
                                 _step = Step.RetrieveRecordId;
                             } else {
                                 return RequestStatus.Failure;
@@ -116,6 +118,10 @@ namespace Zenmetor.GameSpy {
                                 }				
                             }					
                         }		
+                        if (_updateAfterRetrieve) {
+                            _step = Step.UpdateData;
+                            break;
+                        }
                         return RequestStatus.Success;
                 }
             }
