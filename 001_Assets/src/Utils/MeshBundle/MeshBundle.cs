@@ -357,15 +357,16 @@ public abstract class MeshBundle : MonoBehaviour, IMeshBundle
 				}
 				if (meshData.tangentsCount > 0)
 				{
-					tangents.asList[vidx] = transformToMeshBundle.MultiplyVector (tangents.asList[vidx]).normalized;
+					Vector3 tangentDir = transformToMeshBundle.MultiplyVector (tangents.asList[vidx]).normalized;
+					tangents.asList[vidx] = new Vector4 (tangentDir.x, tangentDir.y, tangentDir.z, tangents.asList[vidx].w);
 				}
 			}
-			meshData.bundleToObjMatrix = goMesh.transform.worldToLocalMatrix * mbTransform.localToWorldMatrix;
 		}
+		meshData.bundleToObjMatrix = goMesh.transform.worldToLocalMatrix * mbTransform.localToWorldMatrix;
 
-		if (lightmapIndex > -1 && uv2s.Length > 0 && (bundleFlags & BundleFlags.UseSkinning) != BundleFlags.UseSkinning)
+		if (lightmapIndex > -1 && lightmapIndex < byte.MaxValue && uv2s.Length > 0 && (bundleFlags & BundleFlags.UseSkinning) != BundleFlags.UseSkinning)
 		{
-			mbMeshRenderer.lightmapIndex = 0;
+			mbMeshRenderer.lightmapIndex = lightmapIndex;
 			mbMeshRenderer.lightmapTilingOffset = new Vector4 (1f, 1f, 0, 0);
 
 			var lightmapOffsetX = lightmapTilingOffset.z;
@@ -545,7 +546,8 @@ public abstract class MeshBundle : MonoBehaviour, IMeshBundle
 			}
 			if (mesh.tangentsCount > 0)
 			{
-				tangents.asArray[vidx] = transformToMeshBundle.MultiplyVector (tangents.asArray[vidx]);
+				Vector3 tangentDir = transformToMeshBundle.MultiplyVector (tangents.asArray[vidx]);
+				tangents.asArray[vidx] = new Vector4 (tangentDir.x, tangentDir.y, tangentDir.z, tangents.asArray[vidx].w);
 			}
 		}
 		mesh.bundleToObjMatrix = mesh.meshTransform.worldToLocalMatrix * mbTransform.localToWorldMatrix;
