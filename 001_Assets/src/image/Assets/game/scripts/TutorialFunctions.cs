@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class TutorialFunctions : MonoBehaviour
 {
@@ -30,7 +31,7 @@ public class TutorialFunctions : MonoBehaviour
 	// simple wait a time
 	public void WaitTime(TutorialStep step)
 	{
-		StartCoroutine(WaitTime(step.idParam == string.Empty ? 0.0f : float.Parse(step.idParam)));
+		StartCoroutine(WaitTime(step.idParam == string.Empty ? 0.0f : float.Parse(step.idParam, CultureInfo.InvariantCulture)));
 	}
 	
 	public IEnumerator WaitTime(float waitTime)
@@ -53,7 +54,7 @@ public class TutorialFunctions : MonoBehaviour
 
     public void SetTimeScale(TutorialStep step)
     {
-        Time.timeScale = float.Parse(step.idParam);
+        Time.timeScale = float.Parse(step.idParam, CultureInfo.InvariantCulture);
         Tutorial.FinishFunctionIfExist("SetTimeScale");
     }
 }
