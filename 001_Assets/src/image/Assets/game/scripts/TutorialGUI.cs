@@ -25,6 +25,7 @@ public class TutorialGUI : MonoBehaviour
     private Dictionary<Transform, float> _originalPositions = new Dictionary<Transform, float>();
     private GameObject _hiddenObject;
 	private float _hiddenObjectOriginalZ;
+	private string _progressCounter = string.Empty;
 
 	public AnimationClip selectionAnimation;
 
@@ -169,10 +170,11 @@ public class TutorialGUI : MonoBehaviour
         else
             return;
 
-		if(text.Text.Contains("/"))
-			text.Text = text.Text.Substring(0, text.Text.Length - 4);
+		if(_progressCounter != string.Empty && text.Text.EndsWith(_progressCounter))
+			text.Text = text.Text.Substring(0, text.Text.Length - _progressCounter.Length);
 		
-		text.Text += ("\n" + current + "/" + max);
+		_progressCounter = "\n" + current + "/" + max;
+		text.Text += _progressCounter;
     }
     
     public void ShowProgressVisual(TutorialStep step)
