@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -405,7 +406,7 @@ public class CombatDeckCreator : IFillableFromTable
         {
             string name = splittedGangsters[i].Split('(')[0];
             string s = GetParam2(name);
-            chances[i] = s == string.Empty ? 0 : float.Parse(s);
+            chances[i] = s == string.Empty ? 0 : float.Parse(s, CultureInfo.InvariantCulture);
 
             sum += chances[i];
         }
