@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Zenmetor.GameSpy;
 using Zenmetor.Localization;
 
@@ -585,7 +586,7 @@ public class LeaderboardProfile {
     }
 
     private void RequestRank(Score score, DataEvent ev) {
-        string findRankQuery = PVEEvent.GetEventTimeColumnName(ev) + ">'" + ev.startDate + "' and " + PVEEvent.GetEventTimeColumnName(ev) + "<'" + ev.endDate + "'";
+        string findRankQuery = PVEEvent.GetEventTimeColumnName(ev) + ">'" + ev.startDate.ToString(CultureInfo.InvariantCulture) + "' and " + PVEEvent.GetEventTimeColumnName(ev) + "<'" + ev.endDate.ToString(CultureInfo.InvariantCulture) + "'";
 
         QueryUserRankRequest request = new QueryUserRankRequest(
                                                     GameSpyObject.GameSpy,

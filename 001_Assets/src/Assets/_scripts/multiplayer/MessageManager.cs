@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using Zenmetor.GameSpy;
 using Zenmetor.Localization;
 
@@ -115,7 +116,7 @@ public class MessageManager {
 
 						string coopMsgCreatedAt = null;
 						if(CoopMsgAckTime.CompareTo(System.DateTime.MinValue) != 0) {
-							coopMsgCreatedAt = "created_at>'" + CoopMsgAckTime + "'";
+							coopMsgCreatedAt = "created_at>'" + CoopMsgAckTime.ToString(CultureInfo.InvariantCulture) + "'";
 						}
 						QueryNumberOfMessagesRequest getNumOfAttackMsgRequest = new QueryNumberOfMessagesRequest(GameSpyObject.GameSpy, "messages_and", GameSpyObject.Instance.PVPDataManager.OwnRecord.user, new string[] {"coop_friend", "coop_stranger"}, "message", coopMsgCreatedAt);
 						_getNumOfAttackMsgQR = GameSpyObject.Instance.queueRequest(getNumOfAttackMsgRequest, GameSpyObject.FailureAction.IGNORE);
