@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Zenmetor.GameSpy;
 using Zenmetor.Localization;
 
@@ -194,7 +195,9 @@ public class LeaderboardProfile {
         }
 
         Score currentEventScore = _lbScores.Find(x => x.ScoreType.IsIdentical(GameManager.instance.pveEvent.GetCurrentEvent()));
-        currentEventScore.ScoreValue = 0;
+        if (currentEventScore != null) {
+            currentEventScore.ScoreValue = 0;
+        }
     }
 
     public bool EligibleForEventReward() {
@@ -463,7 +466,7 @@ public class LeaderboardProfile {
                 break;
 
             case NewScoreAction.SUBSTITUTE_IF_HIGHER:
-                if (CompareValue(score, scoreValue) > 0) {
+                if (CompareValue(score, scoreValue) < 0) {
                     score.ScoreValue = scoreValue;
                 }
                 break;
@@ -583,7 +586,7 @@ public class LeaderboardProfile {
     }
 
     private void RequestRank(Score score, DataEvent ev) {
-        string findRankQuery = PVEEvent.GetEventTimeColumnName(ev) + ">'" + ev.startDate + "' and " + PVEEvent.GetEventTimeColumnName(ev) + "<'" + ev.endDate + "'";
+        string findRankQuery = PVEEvent.GetEventTimeColumnName(ev) + ">'" + ev.startDate.ToString(CultureInfo.InvariantCulture) + "' and " + PVEEvent.GetEventTimeColumnName(ev) + "<'" + ev.endDate.ToString(CultureInfo.InvariantCulture) + "'";
 
         QueryUserRankRequest request = new QueryUserRankRequest(
                                                     GameSpyObject.GameSpy,

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using Zenmetor.GameSpy;
 using Zenmetor.Localization;
 
@@ -115,7 +116,7 @@ public class MessageManager {
 
 						string coopMsgCreatedAt = null;
 						if(CoopMsgAckTime.CompareTo(System.DateTime.MinValue) != 0) {
-							coopMsgCreatedAt = "created_at>'" + CoopMsgAckTime + "'";
+							coopMsgCreatedAt = "created_at>'" + CoopMsgAckTime.ToString(CultureInfo.InvariantCulture) + "'";
 						}
 						QueryNumberOfMessagesRequest getNumOfAttackMsgRequest = new QueryNumberOfMessagesRequest(GameSpyObject.GameSpy, "messages_and", GameSpyObject.Instance.PVPDataManager.OwnRecord.user, new string[] {"coop_friend", "coop_stranger"}, "message", coopMsgCreatedAt);
 						_getNumOfAttackMsgQR = GameSpyObject.Instance.queueRequest(getNumOfAttackMsgRequest, GameSpyObject.FailureAction.IGNORE);
@@ -160,6 +161,7 @@ public class MessageManager {
 								}
 							}
 						}
+						_messagesToDelete.Sort(new MessageComparerByRecordId());
 						for(int i = 0; i < _messages.Count; ++i) {
 							int a = _messagesToDelete.BinarySearch(_messages[i], new MessageComparerByRecordId());
 							if(a >= 0) {
@@ -490,7 +492,7 @@ public class MessageManager {
    
 		for(int i = 0; i < mm.Length; ++i) {
 			if(mm[i].recordId >= 0) {// do not try to mark messages that are not downloaded from backend(not recordId=-1)
-				int t = _messages.BinarySearch(mm[i], new MessageComparerByRecordId());
+				int t = _messages.FindIndex(x => x.recordId == mm[i].recordId);
 				if(t >= 0 && !_messages[t].isRead) {
 					_messages[t].isRead = true;
 					_messagesToMarkAsRead.Add(mm[i]);

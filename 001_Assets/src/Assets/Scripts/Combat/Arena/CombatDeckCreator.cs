@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -142,7 +143,7 @@ public class CombatDeckCreator : IFillableFromTable
 
             for (int j = 0; j < splitedGangsters.Length; j++)
             {
-                int index = fixedWave ? j : UnityEngine.Random.Range(0, _poolGangsters.Length);
+                int index = fixedWave ? Math.Min(j, _poolGangsters.Length - 1) : UnityEngine.Random.Range(0, _poolGangsters.Length);
                 splitedGangsters[j] = _poolGangsters[index];
             }
 
@@ -162,7 +163,7 @@ public class CombatDeckCreator : IFillableFromTable
 
         bool  elitedGeneration  = gangsters.Count / (float) waves < 2;
 
-        while (!_successGeneration && traysLeft-- > 0)
+        while (!_successGeneration && traysLeft-- > 0 && gangsters.Count <= waves * CombatSpawner.gangstersNumber)
         {
             var distribution = new List<string>[waves];
             var levels       = new List<int>[waves];
@@ -403,9 +404,9 @@ public class CombatDeckCreator : IFillableFromTable
         float sum = 0;
         for (int i = 0; i < splittedGangsters.Count; i++)
         {
-            splittedGangsters[i] = splittedGangsters[i].Split('(')[0];
-            string s = GetParam2(splittedGangsters[i]);
-            chances[i] = s == string.Empty ? 0 : float.Parse(s);
+            string name = splittedGangsters[i].Split('(')[0];
+            string s = GetParam2(name);
+            chances[i] = s == string.Empty ? 0 : float.Parse(s, CultureInfo.InvariantCulture);
 
             sum += chances[i];
         }
