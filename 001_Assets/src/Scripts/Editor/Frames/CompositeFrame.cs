@@ -81,14 +81,12 @@ public class CompositeFrame : MonoBehaviour {
         }
     
         public void SetWidth(float w) {
-            float height = this.height;
             SetSize(w, height);
         }
 
         
     
         public void SetHeight(float h) {
-            float width = this.width;
             SetSize(width, h);
         }
 

@@ -404,8 +404,8 @@ public class CombatDeckCreator : IFillableFromTable
         float sum = 0;
         for (int i = 0; i < splittedGangsters.Count; i++)
         {
-            string name = splittedGangsters[i].Split('(')[0];
-            string s = GetParam2(name);
+            string longName = splittedGangsters[i].Split('(')[0];
+            string s = GetParam2(longName);
             chances[i] = s == string.Empty ? 0 : float.Parse(s, CultureInfo.InvariantCulture);
 
             sum += chances[i];

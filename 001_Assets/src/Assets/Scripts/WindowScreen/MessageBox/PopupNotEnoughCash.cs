@@ -25,7 +25,7 @@ public class PopupNotEnoughCash : WindowModal
         _profile = GameManager.instance.profile;
 
         Money moneyCur = _profile.money.ToMoney();
-        _moneyDeficit = new Money(moneyRequired.soft, moneyRequired.hard, moneyRequired.points) - moneyCur;
+        _moneyDeficit = moneyRequired - moneyCur;
         _moneyDeficit.Naturalize();
 
         float ratio = GameManager.instance.consts.hcToSCConvertRatio;
@@ -50,7 +50,7 @@ public class PopupNotEnoughCash : WindowModal
         }
         else
         {
-            Money moneyExceed = new Money(_moneyCost.soft, _moneyCost.hard, _moneyCost.points) - GameManager.instance.profile.money.ToMoney();
+            Money moneyExceed = _moneyCost - GameManager.instance.profile.money.ToMoney();
             moneyExceed.Naturalize();
             ShopConfig shop = GameManager.instance.GetShopConfig();
             ShopConfigGroup group = shop.groups[0];
