@@ -128,9 +128,8 @@ public static class Utils
 
 	public static string getUpdatedDeviceIDs(string deviceIDs)
 	{
-		string current = SystemInfo.deviceUniqueIdentifier;
 		List<string> ids = new List<string>();
-		ids.Add(current);
+		ids.Add(SystemInfo.deviceUniqueIdentifier);
 		if (!string.IsNullOrEmpty(deviceIDs))
 		{
 			foreach (string id in deviceIDs.Split(DEVICE_ID_SEPARATOR))

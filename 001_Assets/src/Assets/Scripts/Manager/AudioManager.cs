@@ -45,9 +45,8 @@ public static class AudioManager
     public static void Suspend()
     {
         _suspended.Clear();
-        foreach (Object obj in Object.FindObjectsOfType(typeof(AudioSource)))
+        foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
         {
-            AudioSource source = (AudioSource)obj;
             if (source.isPlaying)
             {
                 source.Stop();
