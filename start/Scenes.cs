@@ -216,8 +216,8 @@ public static class Scenes
 		EngineHost.RegisterPrefab("Tutorial", tutorial);
 		foreach (string icon in new string[] { "Clans/WinChecker", "Tutorial/2dmapIconMoreSCLocked", "Tutorial/TutorialFight1", "Tutorial/TutorialFight3" })
 			EngineHost.RegisterAsset("Icons/" + icon, new Texture2D(64, 64, TextureFormat.RGBA32, false));
-		foreach (string tabs in new string[] { "PopupGangsters", "PopupHire", "PopupMore", "PopupFriends", "PopupLeaderboards" })
-			foreach (TabButtonView tab in ((GameObject)Resources.Load("UIPrefabs/" + tabs, typeof(GameObject))).GetComponentsInChildren<TabButtonView>())
+		foreach (string popup in new string[] { "PopupGangsters", "PopupHire", "PopupMore", "PopupFriends", "PopupLeaderboards" })
+			foreach (TabButtonView tab in ((GameObject)Resources.Load("UIPrefabs/" + popup, typeof(GameObject))).GetComponentsInChildren<TabButtonView>())
 				tab.notificator.imageBack.width = Notificator.IMAGE_VALUE_BACK_MIN_WIDTH;
 		PopupMore more = Window<PopupMore>();
 		more.helpPrefab.AddComponent<SlicedSprite>();

@@ -334,8 +334,7 @@ namespace UnityEngine
 			MethodInfo fallback = null;
 			foreach (MethodInfo m in found)
 			{
-				int count = m.GetParameters().Length;
-				if (count == (hasArg ? 1 : 0) && (arg == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
+				if (m.GetParameters().Length == (hasArg ? 1 : 0) && (arg == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
 					return m;
 				if (hasArg && fallback == null)
 					fallback = m;

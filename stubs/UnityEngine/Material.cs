@@ -41,7 +41,7 @@ namespace UnityEngine
 
 		public bool HasProperty(string propertyName) { return _properties.ContainsKey(propertyName); }
 
-		public Color GetColor(string propertyName) { return Get(propertyName, new Color(0f, 0f, 0f, 0f)); }
+		public Color GetColor(string propertyName) { return Get(propertyName, Color.clear); }
 		public void SetColor(string propertyName, Color color) { _properties[propertyName] = color; }
 		public void SetFloat(string propertyName, float value) { _properties[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }

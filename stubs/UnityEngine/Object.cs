@@ -14,13 +14,13 @@ namespace UnityEngine
 			get
 			{
 				Component c = this as Component;
-				return c != null && c.go != null ? ((Object)c.go)._name : _name;
+				return c != null && c.go != null ? c.go._name : _name;
 			}
 			set
 			{
 				Component c = this as Component;
 				if (c != null && c.go != null)
-					((Object)c.go)._name = value;
+					c.go._name = value;
 				else
 					_name = value;
 			}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RaycastHit (Unity engine): what a ray hit; there is no physics here, so no hit is ever made.
+// Stand-in for UnityEngine.RaycastHit (Unity engine): what a ray hit: a point on a box collider's bounds.
 namespace UnityEngine
 {
 	public struct RaycastHit
