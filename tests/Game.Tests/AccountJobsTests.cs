@@ -202,8 +202,7 @@ public class AccountJobsTests
 		Assert.Null(ShownPopup());
 		for (int i = 0; i < 100 && ShownPopup() == null; i++)
 			GameRun.Play("frames 30");
-		PopupSimple popup = ShownPopup();
-		Assert.StartsWith("A network error stopped the game. It will restart.\nError code: 20", popup.textMessage.Text);
+		Assert.StartsWith("A network error stopped the game. It will restart.\nError code: 20", ShownPopup().textMessage.Text);
 		GameRun.Play("tap buttonLeft");
 		Assert.True(EngineHost.QuitRequested);
 	}

@@ -51,7 +51,7 @@ public class EconomyJobsTests
 	}
 
 	[Fact]
-	public void EnergyRegeneratesOnServerTimeIsSpentOnAFightAndIsRefilledForHardCurrency()
+	public void EnergyRegeneratesOnServerTimeAndIsRefilledForHardCurrency()
 	{
 		StringWriter log = Player("");
 		GameManager.instance.SpendEnergy(8);

@@ -25,6 +25,6 @@ public class MoneyTests
 		deficit.Naturalize();
 		Assert.True(deficit.Empty());
 		Assert.Equal("70", wallet.ToString());
-		Assert.Equal(new Money(7, 0).soft, (wallet * 0.1f).soft);
+		Assert.Equal(7, (wallet * 0.1f).soft);
 	}
 }
