@@ -55,12 +55,7 @@ public class SocialJobsTests
 		Gamespy.Authentication.Account ops = new Gamespy.Authentication.Account();
 		ops.Create(0, 0, "OPS", "OPS", "ops");
 		ops.Authenticate(0, 0, "OPS", "ops");
-		new Gamespy.CloudStorage.GameDataTable(ops.SecurityToken, "messages_and").CreateRecord(new Gamespy.Common.Record(new List<Field> {
-			new Field("message", FieldType.unicodeStringValue, "gift"),
-			new Field("message_text", FieldType.unicodeStringValue, "hc:7;sc:300"),
-			new Field("receiverid", FieldType.intValue, GameSpyObject.GameSpy.account.Authenticate_ProfileId.ToString()),
-			new Field("delivered", FieldType.booleanValue, "false"),
-			new Field("acknowledged", FieldType.booleanValue, "false") }));
+		Gift(ops, "hc:7;sc:300");
 
 		Restart(alice, "tap buttonFriends/button\nframes 5\ntap buttonTabMessages/button\nframes 5");
 		Money before = GameManager.instance.profile.money.ToMoney();
@@ -75,8 +70,23 @@ public class SocialJobsTests
 		Assert.Equal(before.soft + 300, GameManager.instance.profile.money.ToMoney().soft);
 		Assert.DoesNotContain("\"message\":\"gift\"", Server());
 		Assert.Null(Row("gift"));
+		Gift(ops, "sc:50");
 		GameRun.Start("frames 60");
 		Assert.Equal(before.soft + 300, GameManager.instance.profile.money.ToMoney().soft);
+		// A gift opened while the network is down can be taken once it is back: the failed read mark does not stop the messages.
+		GameRun.Play("tap buttonFriends/button\nframes 5\ntap buttonTabMessages/button\nframes 5\nnetwork off\ntap ILMessage/button#2\nframes 30\nnetwork on\ntap PopupSimple/button\nframes 9300");
+		GameRun.Play("tap WindowMessageDescription/buttonPos\nframes 10");
+		Assert.Equal(before.soft + 350, GameManager.instance.profile.money.ToMoney().soft);
+	}
+
+	static void Gift(Gamespy.Authentication.Account ops, string reward)
+	{
+		new Gamespy.CloudStorage.GameDataTable(ops.SecurityToken, "messages_and").CreateRecord(new Gamespy.Common.Record(new List<Field> {
+			new Field("message", FieldType.unicodeStringValue, "gift"),
+			new Field("message_text", FieldType.unicodeStringValue, reward),
+			new Field("receiverid", FieldType.intValue, GameSpyObject.GameSpy.account.Authenticate_ProfileId.ToString()),
+			new Field("delivered", FieldType.booleanValue, "false"),
+			new Field("acknowledged", FieldType.booleanValue, "false") }));
 	}
 
 	[Fact]

@@ -191,8 +191,8 @@ public class PVEEvent
                                                                  Strings.GetString("IDS_TEXTS_EVENT_RULES_PLACES"),
                                                                  _currEvent.medalRewards[i].MoneyReward.ToIconString() );
                     }
+                    prevOffset = _currEvent.medalRewards[i].ScoreOffset + 1;
                 }
-                prevOffset = _currEvent.medalRewards[i].ScoreOffset + 1;
             }
         }
 

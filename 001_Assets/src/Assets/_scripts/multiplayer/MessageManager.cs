@@ -200,6 +200,7 @@ public class MessageManager {
 						Helpers.LogToConsoleAndFileAsDev("MM: can't delete message: " + request.failureCode);
 						Helpers.LogToConsoleAndFileAsDev("MM: details: " + request.failureDetails);
 						_mmState = MessageManager.MMState.MM_STATE_ERROR;
+						_messagesToMarkAsRead.Clear();
 						string eventLabel = "MarkAsRead:" + request.failureCode;
 						GameManager.instance.OnNonCriticalNetworkError(ErrorCodes.Code.MESSAGE_MARK_AS_READ_FAILURE, request.failureCode, eventLabel, Strings.GetString("IDS_TEXTS_NETWORK_ERROR_LOADING_SCREEN"));
 					}
@@ -231,6 +232,8 @@ public class MessageManager {
 					Zenmetor.GameSpy.SendMessageRequest request = (Zenmetor.GameSpy.SendMessageRequest)_sendMessageQR.request;
 					if (request.status == Zenmetor.GameSpy.Request.RequestStatus.Failure) {
 						Helpers.LogToConsoleAndFileAsDev("MM: couldn't send message " + request.failureCode + "; " + request.failureDetails);
+						if (request.failureCode != "ErrorSendingRequest" && request.failureCode != "Timeout")
+							_messagesToSend.RemoveAt(0);
 						_mmState = MessageManager.MMState.MM_STATE_IDLE;
 					}
 					else if (request.status == Zenmetor.GameSpy.Request.RequestStatus.Success) {
@@ -239,6 +242,7 @@ public class MessageManager {
 					}
 				}
 				break;
+			case MessageManager.MMState.MM_STATE_ERROR:
 			case MessageManager.MMState.MM_STATE_NOT_STARTED:
 			case MessageManager.MMState.MM_STATE_DOWNLOAD_COMPLETE:
 			case MessageManager.MMState.MM_STATE_IDLE: 

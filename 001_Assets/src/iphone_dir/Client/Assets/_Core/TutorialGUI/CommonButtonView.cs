@@ -36,6 +36,7 @@ public class CommonButtonView : ButtonViewBase
 	private void OnEnable()
 	{		
 		Init();
+		if(button != null) _enable = button.controlIsEnabled;
 		UpdateState();
 
 	}	
